@@ -1,0 +1,48 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LoadingScreen : MonoBehaviour
+{
+
+    public string[] loadingText;
+    public Text textmesh;
+    public GameObject loadingTexture;
+    private float timer;
+    public static bool flag = false;
+
+    // Use this for initialization
+    void Start()
+    {
+        Debug.Log("Started");
+    }
+    IEnumerator Load()
+    {
+        Debug.Log("Starting Load...");
+
+        AsyncOperation async = Application.LoadLevelAsync(1);
+        yield return async;
+
+        Debug.Log("Loading complete");
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (!flag)
+        {
+            Debug.Log("Flag has not been set");
+            flag = true;
+            Debug.Log("Flag has been set");
+            StartCoroutine(Load());
+        }
+
+        timer += Time.deltaTime;
+
+        if ((int)timer <= loadingText.Length - 1)
+        {
+            textmesh.text = loadingText[(int)timer];
+        }
+
+    }
+}

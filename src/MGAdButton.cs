@@ -1,0 +1,81 @@
+using UnityEngine;
+using System.Collections;
+using UnityEngine.UI;
+using MG.Enums;
+using MG.Events;
+using System.Collections.Generic;
+using MG.Actions;
+public class MGAdButton : MonoBehaviour
+{
+    [SerializeField]
+    protected Image AdvertTexture;
+    private string adURL = string.Empty;
+
+    void OnEnable()
+    {
+        StartCoroutine("Enable");
+    }
+
+    IEnumerator Enable()
+    {
+        while (Global.myInstance == null)
+            yield return null;
+        while (MoreGamers.Instance == null)
+            yield return null;
+        Debug.Log("Enabling MG ad");
+        MoreGamers.OnBannerReceived += OnBannerReceivedHandler;
+        MoreGamers.Instance.banner(BannerSize.large);
+        if (AdvertTexture == null)
+            AdvertTexture = GetComponent<Image>();
+        StartCoroutine(Global.LoadInterstitial(1));
+        if (Global.myInstance != null)
+        {
+            AdvertTexture.sprite = Sprite.Create((Global.getAdInfo() != null ? Global.getAdInfo().Image : Global.myInstance.defaultAd),
+                new Rect(0, 0, Global.myInstance.defaultAd.width, Global.myInstance.defaultAd.height),
+                new Vector2(0, 0),
+                0.25f);
+            adURL = (Global.getAdInfo() != null ? Global.getAdInfo().ClickURL : string.Empty);
+        }
+    }
+
+    private void OnBannerReceivedHandler(object sender, EventBannerArgs args)
+    {
+        if (this != null && this.gameObject.name == "MG Ad")
+        {
+            adURL = args.ClickURL;
+            AdvertTexture.sprite = Sprite.Create(args.Image,
+    new Rect(0, 0, args.Image.width, args.Image.height),
+    new Vector2(0, 0),
+    0.25f);
+            var newImage = args.Image;
+            Texture2D texture = args.Image;
+            bool imageChanged = newImage == texture && texture != Global.myInstance.defaultAd;
+
+            AdvertTexture.sprite = Sprite.Create(newImage,
+                                new Rect(0, 0, newImage.width, newImage.height),
+                                new Vector2(0, 0),
+                                0.25f);
+            if (!imageChanged)
+            {
+                print("Has not been shown before");
+                Analytics.gua.sendEventHit((Global.myInstance.Game != string.Empty ? "(" + Global.myInstance.Game + ") " : string.Empty) + "InternalAds", "AdShown", adURL, Global.level < 1 ? ((Application.loadedLevel + Global.level)) : Global.level);
+                imageChanged = true;
+            }
+
+        }
+    }
+
+    public void AdClicked()
+    {
+        StartCoroutine(Global.LoadInterstitial(1));
+        if (Global.getAdInfo() != null)
+        {
+            Application.OpenURL(Global.getAdInfo().ClickURL);
+            Analytics.gua.sendEventHit((Global.myInstance.Game != string.Empty ? "(" + Global.myInstance.Game + ") " : string.Empty) + "InternalAds", "AdClicked", adURL, Global.level < 1 ? ((Application.loadedLevel + Global.level)) : Global.level);
+
+        }
+        else
+            Global.moreGames();
+    }
+
+}

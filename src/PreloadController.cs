@@ -1,0 +1,22 @@
+using UnityEngine;
+using System.Collections;
+
+public class PreloadController : MonoBehaviour {
+
+	private float loadingTimer = 0f;
+	public bool testing = false;
+
+	IEnumerator Start () {
+
+		if(!testing)
+		{
+			Debug.Log("Starting to load");
+
+			AsyncOperation async = Application.LoadLevelAsync(1);
+			yield return async; 
+			Debug.Log("Loading complete");
+		}
+	}
+
+
+}

@@ -5,11 +5,7 @@ using System.Reflection;
 
 using MG;
 using MG.Enums;
-using MG.Utils;
 using MG.Events;
-using MG.Util;
-using MG.Tween;
-using MG.Objects.MoreGames;
 
 using FOG2;
 

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using MG.Enums;
 using MG.Events;
 using System.Collections.Generic;
-using MG.Actions;
+using MG;
 public class MGAdButton : MonoBehaviour
 {
     [SerializeField]

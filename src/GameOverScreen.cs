@@ -140,7 +140,7 @@ public class GameOverScreen : MonoBehaviour
         bool win = ServerController.serverController.isMyQueue;
         InGameScreen igs = GameObject.FindObjectOfType<InGameScreen>();
         if(igs != null)
-            if(igs.mode == GameMode.OfflineSinglePlayer)
+            if(igs.practiceMode)
                 win = false;
         ServerController.serverController.coins += win ? ServerController.serverController.prize : 0;
         PlayerStats.coins = ServerController.serverController.coins;
@@ -168,7 +168,7 @@ public class GameOverScreen : MonoBehaviour
         bool win = ServerController.serverController.isMyQueue;
         InGameScreen igs = GameObject.FindObjectOfType<InGameScreen>();
         if(igs != null)
-            if(igs.mode == GameMode.OfflineSinglePlayer)
+            if(igs.practiceMode)
                 win = false;
         int level = PlayerStats.level;
         Debug.Log("XP before: " +  PlayerStats.xp + "(Level "  + FOGGame.XPToLevel(PlayerStats.xp) + ")");

@@ -155,7 +155,7 @@ public class LobbyPanel : MonoBehaviour {
         int timeForRandom = (int)((timeoutForAI - Time.time) + waitingTimer);
 
         if (timeForRandom <= 0 || waitTimeRemaining <= 0
-            || Application.internetReachability == NetworkReachability.None
+            || Application.internetReachability == NetworkReachability.NotReachable
             || !multiplayerManager.useNetwork  )
         {
                           multiplayerManager.AIOpponent();

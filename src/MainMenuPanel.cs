@@ -59,7 +59,7 @@ public class MainMenuPanel : MonoBehaviour
         if (!PhotonNetwork.insideLobby && multiplayerManager.useNetwork)
         {
             if (multiplayerManager.useNetwork
-                && Application.internetReachability != NetworkReachability.None
+                && Application.internetReachability != NetworkReachability.NotReachable
                 && PhotonNetwork.connecting == false 
                 && PhotonNetwork.connected == false
                 && PhotonNetwork.connectedAndReady == false)
@@ -98,7 +98,7 @@ public class MainMenuPanel : MonoBehaviour
             quickMatchButton.interactable = false;
         }
 
-        if (PhotonNetwork.insideLobby || (Application.internetReachability == NetworkReachability.None || !multiplayerManager.useNetwork))
+        if (PhotonNetwork.insideLobby || (Application.internetReachability == NetworkReachability.NotReachable || !multiplayerManager.useNetwork))
         {
             if (entranceFee)
             {

@@ -705,7 +705,7 @@ public class MultiplayerManager : MonoBehaviour
             if (inGame)
             {
                 InGameScreen interfaceManager = FindObjectOfType<InGameScreen>();
-                if (interfaceManager.mode == InGameScreen.InGameMenuMode.IngameMenu)
+                if (interfaceManager.mode == InGameScreen.InGameMenuMode.Game)
                 {
                     interfaceManager.OnAskForMainMenu();
                 }
@@ -717,7 +717,7 @@ public class MultiplayerManager : MonoBehaviour
             else
             {
                 MainMenuInterfaceManager interfaceManager = FindObjectOfType<MainMenuInterfaceManager>();
-                if (interfaceManager.switchMode == MainMenuMode.PromptQuitApplication)
+                if (interfaceManager.switchMode == SwitchMode.PromptQuitApplication)
                 {
                     Application.Quit();
                 }

@@ -196,6 +196,8 @@ public static class Game
 			Engine.GuiClick(new Vector2(Screen.width - 77, Screen.height - 25));
 		else if (bar && name.Equals("Branding Logo", System.StringComparison.OrdinalIgnoreCase))
 			Engine.GuiClick(new Vector2(37, Screen.height - 22));
+		else if (bar && name.Equals("Branding Store", System.StringComparison.OrdinalIgnoreCase))
+			Engine.GuiClick(new Vector2(95, Screen.height - 25));
 		else
 			o.WriteLine("error: no button '" + name + "' on screen");
 	}

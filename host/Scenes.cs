@@ -63,7 +63,7 @@ public static class Scenes
 		{
 			GameObject g = Obj("Global");
 			Global global = g.AddComponent<Global>();
-			if (!g.GetComponent<AudioSource>()) g.AddComponent<AudioSource>();
+			AudioSource music = g.GetComponent<AudioSource>() ? g.GetComponent<AudioSource>() : g.AddComponent<AudioSource>();
 			global.Game = "Pool";
 			global.MoreGamersID = "pool";
 			global.OneSignalAppID = "pool-push";
@@ -71,11 +71,14 @@ public static class Scenes
 			global.webAds = new Texture2D[] { new Texture2D(300, 250), new Texture2D(300, 250) };
 			global.Menu = Clip("Menu Music");
 			global.Levels = Clip("Game Music");
+			music.clip = global.Menu; // plays on awake, as a scene's music source would
 			global.showFPS = true;
 			global.takesScreenshots = true;
 			global.screenshotsEvery = 60f;
 			global.FogAPI = Object.FindObjectOfType<BrandingBar>();
 			if (!global.FogAPI) global.FogAPI = Obj("Branding Bar").AddComponent<BrandingBar>();
+			Set(global.FogAPI, "showAndroid", true);   // one store button on the bar
+			Set(global.FogAPI, "googleMoreGames", "https://store.example/pool");
 		}
 		SoundManager sm = Obj("Sound Manager").AddComponent<SoundManager>();
 		sm.voiceAudioSource = sm.gameObject.AddComponent<AudioSource>();

@@ -6,9 +6,11 @@
  * ball in hand; a shot that pots nothing passes the turn; potting keeps it. With one ball or none
  * left on the table, practice shows its finish popup and a match ends with the player on turn as
  * the winner. In a network game the outcome goes to the other side, which applies it. An opponent
- * who leaves during play makes this player the winner.
+ * who leaves during play makes this player the winner. The game plays Global's level music, and the
+ * menu music comes back when the game is gone.
  */
 using UnityEngine;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class FOGGameManager : MonoBehaviour {
 
@@ -26,12 +28,52 @@ public class FOGGameManager : MonoBehaviour {
 	bool localShot;
 	int potted;
 	float shotTime;
+	int levelAtStart, levelAfter;
+	bool opponentLevelUp;
 
 	void Start () {
+		if (ServerController.serverController)
+			levelAtStart = ServerController.serverController.othersLevel;
+		if (Global.myInstance)
+			Global.myInstance.LevelMusic();
 		// Practice has no ready handshake, so nothing else takes the waiting overlay away.
 		InGameScreen screen = FindObjectOfType<InGameScreen>();
 		if (screen && screen.practiceMode)
 			screen.StopWaiting();
+	}
+
+	void OnDestroy () {
+		if (Global.myInstance)
+			Global.myInstance.MenuMusic();
+		// The opening game-over screen destroys this: it now gets what came before it listened.
+		if (levelAfter > 0 && ServerController.serverController)
+			ServerController.serverController.othersLevel = levelAfter;
+		GameOverScreen screen = FindObjectOfType<GameOverScreen>();
+		if (opponentLevelUp && screen) {
+			Hashtable up = new Hashtable();
+			up[OpponentLevelUp()] = true;
+			screen.OnPhotonCustomRoomPropertiesChanged(up);
+		}
+	}
+
+	static string OpponentLevelUp () {
+		return MultiplayerManager.instance.isRed ? FOGGame.PROPERTIES_PLAYER1_LEVELUP : FOGGame.PROPERTIES_PLAYER2_LEVELUP;
+	}
+
+	// The opponent's game-over screen sends its level-up flag and stats (its new level); both can
+	// come before this side's screen opens, which still scores the match at the level played.
+	void OnPhotonCustomRoomPropertiesChanged (Hashtable changed) {
+		if (changed.ContainsKey(OpponentLevelUp()) && (bool)changed[OpponentLevelUp()] && !FindObjectOfType<GameOverScreen>())
+			opponentLevelUp = true;
+	}
+
+	[PunRPC]
+	void PlayerStatsReceived (Hashtable stats) {
+		ServerController server = ServerController.serverController;
+		if (!server || FindObjectOfType<GameOverScreen>())
+			return;
+		levelAfter = server.othersLevel;
+		server.othersLevel = levelAtStart;
 	}
 
 	public void OnShot (bool local) {
@@ -121,9 +163,7 @@ public class FOGGameManager : MonoBehaviour {
 	void End () {
 		InGameScreen screen = FindObjectOfType<InGameScreen>();
 		if (screen.practiceMode) {
-			// PracticeCheck shows the popup itself only when online; offline it is shown here.
-			if (FOGGame.me.PracticeCheck() && (!PhotonNetwork.connected || PhotonNetwork.offlineMode))
-				screen.OnPracticeFinished();
+			FOGGame.me.PracticeCheck();
 			return;
 		}
 		Debug.Log("Game over, winner: " + (ServerController.serverController.isMyQueue ? "me" : "opponent"));

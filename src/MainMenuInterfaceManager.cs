@@ -144,6 +144,7 @@ public class MainMenuInterfaceManager : MonoBehaviour {
         switchMode = SwitchMode.SwitchToGameOver;
         menuMode = MenuMode.GameOverMenu;
         gameOverMenu.gameObject.SetActive(true);
+        currentScreen = gameOverMenu;
     }
 
     public void SwitchToInGame()

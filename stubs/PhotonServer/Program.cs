@@ -48,6 +48,7 @@ public class RelayServer
             try { while (true) { var tcp = listener.AcceptTcpClient(); new Thread(() => Serve(tcp)) { IsBackground = true }.Start(); } }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
+            catch (InvalidOperationException) { } // stopped between two accepts
         }) { IsBackground = true }.Start();
         return port;
     }

@@ -1,0 +1,253 @@
+// One short test for each job in the jobs list (the two-player jobs are in TwoPlayerTests),
+// run through the host's commands the way a player would.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class JobTests
+{
+	[Fact]
+	public void Job01_PreloadShowsLoadingThenOpensMainMenu()
+	{
+		H.Boot(frames: 1);
+		Assert.Contains("Loading Text: Loading...", H.Show());
+		H.Do("wait 0.1");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Contains("[Quick Match]", H.Show());
+	}
+
+	[Fact]
+	public void Job02_FirstPlayNeedsANameThenStoresIt()
+	{
+		H.Boot(name: null);
+		Assert.Contains("== First Play", H.Show());
+		H.Do("type NameField", "click OK");
+		Assert.DoesNotContain("[Close]", H.Show());
+		H.Do("click OK", "type NameField Alice", "click OK");
+		string s = H.Show();
+		Assert.Contains("First Name: Alice", s);
+		Assert.Contains("[Close] \"Play\" enabled", s);
+		Assert.Equal("Alice", PlayerStats.playerName);
+		Assert.DoesNotContain("== First Play", H.Do("click Close", "show"));
+	}
+
+	[Fact]
+	public void Job03_DailyBonusOncePerDay()
+	{
+		H.Boot(prefs: () => PlayerStats.lastLogin = DateTime.Today.AddDays(-1).ToString());
+		string s = H.Show();
+		Assert.Contains("Popup Text: +20 coins / for playing today!", s);
+		Assert.Contains("Coins", s.Substring(s.IndexOf("-- sounds")));
+		Assert.Equal(520, PlayerStats.coins);
+		Assert.Contains("Analytics: (Pool) Player | DailyBonus | Last registered 1 days ago", H.Log);
+		H.Boot(keep: true);
+		H.Do("wait 1");
+		Assert.Equal(520, PlayerStats.coins);
+		Assert.DoesNotContain("Popup Text", H.Show());
+	}
+
+	[Fact]
+	public void Job04_RenameOnStatsScreenIsSwearFiltered()
+	{
+		H.Boot();
+		H.Do("click Stats", "wait 1", "click Rename", "type NameField Big Dick", "click Rename");
+		Assert.Contains(PlayerStats.playerName, BannedWords.NiceNames);
+		Assert.Contains("Player Name: " + PlayerStats.playerName, H.Show());
+	}
+
+	[Fact]
+	public void Job05_OptionsAndStatsSurviveARestart()
+	{
+		H.Boot(prefs: () =>
+		{
+			PlayerStats.level = 3; PlayerStats.xp = 150; PlayerStats.numberOfGames = 7; PlayerStats.numberOfWins = 4;
+			PlayerStats.numberOfLosses = 3; PlayerStats.currentStreak = 2; PlayerStats.coins = 321;
+		});
+		H.Do("click Stats", "wait 1", "slide Quality 4", "slide Volume 0.25");
+		H.Boot(keep: true);
+		string s = H.Do("click Stats", "wait 1", "show");
+		foreach (string t in new[] { "<Quality> 4 (0..5)", "<Volume> 0.25", "Level: Level 3", "XP: 150", "Games: 7",
+			"Wins: 4", "Losses: 3", "Streak: 2", "Coins: 321" })
+			Assert.Contains(t, s);
+		Assert.Equal(0.25f, AudioListener.volume, 3);
+	}
+
+	[Fact]
+	public void Job06_EntryFeeTakenOnceWhenTheGameStarts()
+	{
+		H.Boot();
+		Assert.Contains("Entrance Fee: 10", H.Show());
+		H.Do("click Quick Match", "wait 1");
+		Assert.Equal(500, PlayerStats.coins);
+		H.Do("click Accept", "wait 5");
+		Assert.True(H.MM.inGame);
+		Assert.Equal(490, PlayerStats.coins);
+		H.Do("wait 5");
+		Assert.Equal(490, PlayerStats.coins);
+	}
+
+	[Fact]
+	public void Job08_NobodyThereGivesTheAIAfterTheWait()
+	{
+		RelayServer relay = new RelayServer();
+		try
+		{
+			H.Boot(server: "127.0.0.1:" + relay.Start(0));
+			Assert.True(H.Until(() => PhotonNetwork.insideLobby));
+			H.Do("wait 0.2", "click Quick Match");
+			Assert.True(H.Until(() => H.MM.inRoom));
+			string s = H.Do("wait 5", "show");
+			Assert.Contains("Looking: Looking for an opponent...", s);
+			Assert.Contains("Clock (loop)", s);
+			Assert.False(H.MM.playWithAI);
+			s = H.Do("wait 20", "show");
+			string ai = (string)H.MM.opponentData["PLAYER_NAME"];
+			Assert.Contains(ai, BannedWords.PoolNames);
+			Assert.Contains("Red Name: " + ai, s);
+			Assert.Contains("Blue Name: Alice", s);
+			Assert.Equal(1, PhotonNetwork.room.maxPlayers);
+			H.Do("click Accept", "wait 5");
+			Assert.Contains("Both ready, my turn", H.Log);
+		}
+		finally { relay.Stop(); }
+	}
+
+	[Fact]
+	public void Job09_ShotPassesTheTurnAndTheAIPlays()
+	{
+		H.AIMatch();
+		H.Shoot(new Vector3(-16, 0, 0), 1.5f);
+		H.Do("wait 5");
+		Assert.Contains("Shot: aim (-1.0, 0.0, 0.0)", H.Log);
+		Assert.Contains("Alice potted 0, turn passes", H.Log);
+		Assert.True(H.Until(() => H.Log.Contains("AI shoots") && ServerController.serverController.isMyQueue));
+		Assert.Contains("== Table: your turn, balls at rest", H.Show());
+	}
+
+	[Fact]
+	public void Job10_InGameMenuPauseCameraAndLeaveAsLoss()
+	{
+		H.AIMatch();
+		Assert.Contains("Question: Leave the match?", H.Do("key Escape", "wait 1", "show"));
+		Assert.DoesNotContain("Leave the match?", H.Do("click Stay", "wait 1", "show"));
+		H.Do("key P");
+		Assert.Equal(0f, Time.timeScale);
+		H.Do("key P");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Contains("3D View: 3D view", H.Do("click Camera", "show"));
+		Assert.True(PlayerStats.is3D);
+		H.Do("click Menu", "wait 1", "click Leave", "wait 2");
+		Assert.Equal(1, PlayerStats.numberOfLosses);
+		Assert.True(PlayerStats.xp > 0);
+		Assert.False(H.MM.inGame);
+		Assert.Contains("== Main Menu", H.Show());
+	}
+
+	[Fact]
+	public void Job12_WinningAwardsCoinsXPAndPlayAgainStartsANewGame()
+	{
+		H.AIMatch();
+		H.PotAllBut(1);
+		H.Ball(1).Place(new Vector3(18.5f, 0, 8.5f));
+		H.Ball(0).Place(new Vector3(14.5f, 0, 4.5f));
+		H.Shoot(new Vector3(18.5f, 0, 8.5f), 2f);
+		Assert.True(H.Until(() => H.Find<GameOverScreen>() != null));
+		string s = H.Show();
+		Assert.Contains("(Blue Winner shown)", s);
+		Assert.Contains("Win", s.Substring(s.IndexOf("-- sounds")));
+		Assert.Equal(510, PlayerStats.coins);
+		Assert.Equal(1, PlayerStats.numberOfWins);
+		Assert.Equal(1, PlayerStats.currentStreak);
+		Assert.Equal(2, ServerController.serverController.othersLevel);
+		Assert.Equal(30, PlayerStats.xp);
+		H.Do("click Play Again", "wait 4");
+		Assert.True(H.MM.inGame);
+		Assert.Equal(16, InGameScreen.cueController.BallsOnTable());
+		Assert.Equal(510, PlayerStats.coins);
+	}
+
+	[Fact]
+	public void Job13_PracticeFinishPopupThenPlayOn()
+	{
+		RelayServer relay = new RelayServer();
+		try
+		{
+			H.Boot(server: "127.0.0.1:" + relay.Start(0));
+			Assert.True(H.Until(() => PhotonNetwork.insideLobby));
+			Assert.Contains("Practice Text: Practice", H.Do("click Practice", "wait 2", "show"));
+			H.PotAllBut(1);
+			H.Ball(1).Place(new Vector3(18.5f, 0, 8.5f));
+			H.Ball(0).Place(new Vector3(14.5f, 0, 4.5f));
+			H.Shoot(new Vector3(18.5f, 0, 8.5f), 2f);
+			Assert.Contains("Finished Text: Table cleared!", H.Do("wait 8", "show"));
+			Assert.False(H.MM.canControlCue);
+			Assert.DoesNotContain("Table cleared!", H.Do("click Resume", "show"));
+			Assert.True(H.MM.canControlCue);
+		}
+		finally { relay.Stop(); }
+	}
+
+	[Fact]
+	public void Job15_AdButtonOpensItsAddressAndReportsTheClick()
+	{
+		H.Boot();
+		H.Do("wait 1", "click MG Ad");
+		Assert.Contains("OpenURL: https://moregames.example/none/pool", H.Log);
+		Assert.Contains("Analytics: (Pool) InternalAds | AdClicked | https://moregames.example/none/pool", H.Log);
+	}
+
+	[Fact]
+	public void Job16_ComingSoonFlashesItsMessage()
+	{
+		H.Boot();
+		Assert.Contains("Coming Soon Message: Coming soon!", H.Do("click Tournaments", "wait 0.5", "show"));
+		Assert.DoesNotContain("Coming soon!", H.Do("wait 3", "show"));
+	}
+
+	[Fact]
+	public void Job17_PushNotificationShowsAsPopup()
+	{
+		H.Boot();
+		H.Do("wait 1");
+		Assert.Contains("Popup Text: Your table is ready", H.Do("push Your table is ready", "show"));
+	}
+
+	[Theory]
+	[InlineData("800x600", "4x3: Layout 4:3", 17f)]
+	[InlineData("960x640", "3x2: Layout 3:2", 15f)]
+	[InlineData("1280x720", "16x9: Layout 16:9", 13f)]
+	public void Job18_LayoutAndCameraFitTheScreen(string screen, string layout, float size)
+	{
+		H.Boot(screen: screen);
+		Assert.Contains(layout, H.Show());
+		H.Do("click Practice", "wait 61");
+		Assert.Equal(size, InGameScreen.cueController.currentCamera.orthographicSize, 2);
+		Assert.Contains("ScreenshotManager: would save MyScreenshots/Screenshot", H.Log);
+	}
+
+	[Fact]
+	public void Job19_MenuMusicMatchSoundAndGameLoop()
+	{
+		H.Boot();
+		Assert.Contains("Menu Music", H.Show());
+		Assert.Contains("Match", H.Do("click Quick Match", "show"));
+		string s = H.Do("wait 1", "click Accept", "wait 5", "show");
+		Assert.Contains("AmbienceGame (loop)", s);
+		Assert.Contains("Game Music", s);
+	}
+
+	[Fact]
+	public void Job20_CountdownNameCopyTutorialAndMenuHiddenInGame()
+	{
+		H.Boot();
+		H.Do("click Quick Match", "wait 1");
+		Assert.Contains("Countdown: 3", H.Do("click Accept", "wait 0.5", "show"));
+		string ai = (string)H.MM.opponentData["PLAYER_NAME"];
+		string s = H.Do("wait 5", "show");
+		Assert.Contains("Blue Player: " + ai, s);
+		Assert.Contains("Tutorial: Move the mouse to aim", s);
+		Assert.DoesNotContain("[More Games]", s);
+		Assert.Null(GameObject.Find("Particles"));
+		Assert.Contains("Tutorial: Hold the mouse button", H.Do("wait 6", "show"));
+	}
+}

@@ -1,0 +1,163 @@
+// Two players against one relay: player one is the in-process host (creates the room: blue,
+// first turn), player two is the host program in its own process.
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+
+public class TwoPlayerTests
+{
+	/// <summary>Both players connect, quick-match into one room, accept and start the game.</summary>
+	static Peer Match(RelayServer relay, bool check = false, System.Action prefs = null)
+	{
+		int port = relay.Start(0);
+		H.Boot(server: "127.0.0.1:" + port, prefs: prefs);
+		Peer bob = new Peer(port, "Bob");
+		Assert.True(H.Until(() => PhotonNetwork.insideLobby && bob.Has("Lobby Joined"), bob));
+		H.Do("click Quick Match");
+		Assert.True(H.Until(() => H.MM.inRoom, bob));
+		bob.Send("click Quick Match");
+		Assert.True(H.Until(() => H.MM.opponentPlayerDataReceived && bob.Has("Received opponent stats"), bob));
+		if (check)
+		{
+			string s = H.Do("wait 0.1", "show");
+			foreach (string t in new[] { "Blue Name: Alice", "Red Name: Bob", "Red Level: 1", "Prize: 20" }) Assert.Contains(t, s);
+			bob.Send("show");
+			Assert.True(H.Until(() => bob.Has("Blue Name: Alice") && bob.Has("Red Name: Bob"), bob));
+		}
+		H.Do("click Accept");
+		bob.Send("click Accept");
+		Assert.True(H.Until(() => H.Log.Contains("Both ready, my turn") && bob.Has("Both ready, opponent's turn"), bob));
+		return bob;
+	}
+
+	static string CueBall(string show)
+	{
+		int i = show.IndexOf("Cue ball: (");
+		return show.Substring(i, show.IndexOf(')', i) - i);
+	}
+
+	[Fact]
+	public void Job07_QuickMatchBothEnterOneGameAndTheFoulReachesTheOtherSide()
+	{
+		RelayServer relay = new RelayServer();
+		Peer bob = null;
+		try
+		{
+			bob = Match(relay, check: true);
+			Assert.Equal(490, PlayerStats.coins);
+			int colour = (int)PhotonNetwork.room.customProperties["Table Colour"];
+			Assert.Same(FOGGame.me.tableSkins[colour], FOGGame.me.skinnableComponents[0].material);
+			Assert.True(bob.Has("(String)Table Colour=(Int32)" + colour));
+			H.Ball(0).Place(new Vector3(17, 0, 7));
+			H.Shoot(new Vector3(20, 0, 10), 1.5f);
+			Assert.True(H.Until(() => bob.Has("Opponent shot outcome received") && bob.Has("My turn"), bob));
+			Assert.Contains("Alice potted 0, foul: potted the cue ball, turn passes", H.Log);
+			Assert.False(ServerController.serverController.isMyQueue);
+			string mine = CueBall(H.Show());
+			bob.Send("show");
+			Assert.True(H.Until(() => bob.Out.LastIndexOf("Cue ball: (") > bob.Out.LastIndexOf("My turn"), bob));
+			string theirs = bob.Out.Substring(bob.Out.LastIndexOf("My turn"));
+			Assert.Equal(mine, CueBall(theirs));
+			Assert.Contains("Popup Text: Alice potted the cue ball", theirs);
+			Assert.Contains("(Hand shown)", theirs);
+		}
+		finally { bob?.Dispose(); relay.Stop(); }
+	}
+
+	/// <summary>The message shows in the text beside the sender's profile (the line after it).</summary>
+	static bool ByProfile(string show, string who, string message)
+	{
+		return Regex.IsMatch(show, "Player: " + who + "\\s*\\n\\s*[A-Za-z ]+Message: " + Regex.Escape(message));
+	}
+
+	[Fact]
+	public void Job11_ChatShowsBySendersProfileOnBothSides()
+	{
+		RelayServer relay = new RelayServer();
+		Peer bob = null;
+		try
+		{
+			bob = Match(relay);
+			Assert.True(ByProfile(H.Do("click Chat", "wait 1", "click Nice shot!", "show"), "Alice", "Nice shot!"));
+			bob.Send("click Chat");
+			bob.Send("wait 1");
+			bob.Send("click Good luck!");
+			bob.Send("show");
+			Assert.True(H.Until(() => ByProfile(bob.Out, "Bob", "Good luck!"), bob));
+			Assert.True(ByProfile(bob.Out, "Alice", "Nice shot!"));
+			Assert.True(H.Until(() => ByProfile(H.Show(), "Bob", "Good luck!"), bob));
+		}
+		finally { bob?.Dispose(); relay.Stop(); }
+	}
+
+	[Fact]
+	public void Job14_OpponentLeavingMidGameWinsThenBackToMenu()
+	{
+		RelayServer relay = new RelayServer();
+		Peer bob = null;
+		try
+		{
+			bob = Match(relay);
+			bob.Send("quit");
+			Assert.True(H.Until(() => H.Find<GameOverScreen>() != null));
+			Assert.Contains("Challenge Text: Opponent has left the room.", H.Do("wait 0.5", "show"));
+			Assert.Equal(1, PlayerStats.numberOfWins);
+			Assert.Equal(510, PlayerStats.coins);
+			H.Do("wait 4");
+			Assert.Null(H.Find<GameOverScreen>());
+			Assert.Contains("== Main Menu", H.Show());
+		}
+		finally { bob?.Dispose(); relay.Stop(); }
+	}
+
+	[Fact]
+	public void Job14_OwnConnectionDropGoesBackToMenu()
+	{
+		RelayServer relay = new RelayServer();
+		Peer bob = null;
+		try
+		{
+			bob = Match(relay);
+			relay.Stop();
+			Assert.True(H.Until(() => H.Log.Contains("Connection lost!")));
+			H.Do("wait 3");
+			Assert.False(H.MM.inGame);
+			Assert.Contains("== Main Menu", H.Show());
+			Assert.Equal(1, PlayerStats.numberOfLosses);
+		}
+		finally { bob?.Dispose(); relay.Stop(); }
+	}
+
+	[Fact]
+	public void Job21_GameOverLevelUpRematchAndMatchDataReachTheOtherSide()
+	{
+		RelayServer relay = new RelayServer();
+		Peer bob = null;
+		try
+		{
+			bob = Match(relay, prefs: () => PlayerStats.xp = 90);
+			H.PotAllBut(1);
+			H.Ball(1).Place(new Vector3(18.5f, 0, 8.5f));
+			H.Ball(0).Place(new Vector3(14.5f, 0, 4.5f));
+			H.Shoot(new Vector3(18.5f, 0, 8.5f), 2f);
+			Assert.True(H.Until(() => H.Find<GameOverScreen>() != null && bob.Has("Game over, winner: opponent"), bob));
+			Assert.Equal(2, PlayerStats.level);
+			bob.Send("wait 0.5");
+			bob.Send("show");
+			Assert.True(H.Until(() => bob.Has("Blue Level: 2") && bob.Has("Bob, level 1, 490 coins"), bob));
+			int mark = H.Log.Length, bobMark = bob.Out.Length;
+			H.Do("click Play Again");
+			bob.Send("click Play Again");
+			Assert.True(H.Until(() => H.Log.IndexOf("Both ready", mark) > 0 && bob.Out.IndexOf("Both ready", bobMark) > 0, bob));
+			Assert.Contains("Both ready, opponent's turn", H.Log.Substring(mark));
+			Assert.Contains("Both ready, my turn", bob.Out.Substring(bobMark));
+			H.MM.PlayerLevelLoaded();
+			H.MM.InitialiseBattleDataTransfer(new List<Hashtable> { new Hashtable { { "ObjectIndex", 1 } },
+				new Hashtable { { "ObjectIndex", 0 } } }, new Hashtable { { "Hit", 1 } }, 2);
+			Assert.True(H.Until(() => bob.Has("Spectator Level Loaded") && bob.Has("Beginning to organise battle data"), bob));
+		}
+		finally { bob?.Dispose(); relay.Stop(); }
+	}
+}

@@ -48,18 +48,14 @@ public static class Scenes
 
 	public static void MainMenu()
 	{
-		// Objects kept by DontDestroyOnLoad from an earlier load are not built twice.
-		MultiplayerManager mp = Object.FindObjectOfType<MultiplayerManager>();
-		if (!mp)
-		{
-			GameObject m = Obj("MultiplayerManager");
-			mp = m.AddComponent<MultiplayerManager>();
-			m.AddComponent<ServerController>();
-			m.AddComponent<ServerMessenger>();
-			m.AddComponent<LogicAI>();
-			mp.gamePrefab = gamePrefab;
-		}
-		if (!Object.FindObjectOfType<Global>())
+		// As in a scene, these are built on every load; the copies kept by DontDestroyOnLoad from an
+		// earlier load make the new ones remove themselves.
+		GameObject mm = Obj("MultiplayerManager");
+		MultiplayerManager mp = mm.AddComponent<MultiplayerManager>();
+		mm.AddComponent<ServerController>();
+		mm.AddComponent<ServerMessenger>();
+		mm.AddComponent<LogicAI>();
+		mp.gamePrefab = gamePrefab;
 		{
 			GameObject g = Obj("Global");
 			Global global = g.AddComponent<Global>();
@@ -75,8 +71,7 @@ public static class Scenes
 			global.showFPS = true;
 			global.takesScreenshots = true;
 			global.screenshotsEvery = 60f;
-			global.FogAPI = Object.FindObjectOfType<BrandingBar>();
-			if (!global.FogAPI) global.FogAPI = Obj("Branding Bar").AddComponent<BrandingBar>();
+			global.FogAPI = Obj("Branding Bar").AddComponent<BrandingBar>();
 			Set(global.FogAPI, "showAndroid", true);   // one store button on the bar
 			Set(global.FogAPI, "googleMoreGames", "https://store.example/pool");
 		}

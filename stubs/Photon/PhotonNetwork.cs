@@ -387,29 +387,15 @@ public static class PhotonNetwork
         return info;
     }).ToArray();
 
-    static readonly Dictionary<(Type, string), MethodInfo> callbacks = new Dictionary<(Type, string), MethodInfo>();
-
-    // Sends a callback to every active MonoBehaviour with a method of that name (any visibility,
-    // base classes too). A method without parameters is called even when there is an argument.
+    // Sends a callback as the engine's SendMessage does, once to each active GameObject that has a
+    // MonoBehaviour: every behaviour with a method of that name gets it (a method without parameters
+    // even when there is an argument).
     internal static void Dispatch(string method, object arg = null)
     {
+        var sent = new HashSet<GameObject>();
         foreach (var mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
-        {
-            if (mb == null || !mb.gameObject.activeInHierarchy) continue;
-            var key = (mb.GetType(), method);
-            if (!callbacks.TryGetValue(key, out var mi))
-            {
-                for (var t = mb.GetType(); mi == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                    mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                          .Where(x => x.Name == method && x.GetParameters().Length <= 1)
-                          .OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
-                callbacks[key] = mi;
-            }
-            if (mi == null) continue;
-            var ps = mi.GetParameters();
-            if (ps.Length == 1 && arg != null && !ps[0].ParameterType.IsInstanceOfType(arg)) continue;
-            Invoke(mi, mb, ps.Length == 0 ? null : new[] { arg });
-        }
+            if (mb != null && sent.Add(mb.gameObject))
+                mb.gameObject.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
     }
 
     static void Invoke(MethodInfo mi, object target, object[] args)

@@ -32,6 +32,19 @@ public class TwoPlayerTests
 		return bob;
 	}
 
+	/// <summary>Runs a test on a started match; the second player and the relay are stopped after.</summary>
+	static void Played(System.Action<RelayServer, Peer> test, bool check = false, System.Action prefs = null)
+	{
+		RelayServer relay = new RelayServer();
+		Peer bob = null;
+		try
+		{
+			bob = Match(relay, check, prefs);
+			test(relay, bob);
+		}
+		finally { bob?.Dispose(); relay.Stop(); }
+	}
+
 	static string CueBall(string show)
 	{
 		int i = show.IndexOf("Cue ball: (");
@@ -41,11 +54,8 @@ public class TwoPlayerTests
 	[Fact]
 	public void Job07_QuickMatchBothEnterOneGameAndTheFoulReachesTheOtherSide()
 	{
-		RelayServer relay = new RelayServer();
-		Peer bob = null;
-		try
+		Played((relay, bob) =>
 		{
-			bob = Match(relay, check: true);
 			Assert.Equal(490, PlayerStats.coins);
 			int colour = (int)PhotonNetwork.room.customProperties["Table Colour"];
 			Assert.Same(FOGGame.me.tableSkins[colour], FOGGame.me.skinnableComponents[0].material);
@@ -62,8 +72,7 @@ public class TwoPlayerTests
 			Assert.Equal(mine, CueBall(theirs));
 			Assert.Contains("Popup Text: Alice potted the cue ball", theirs);
 			Assert.Contains("(Hand shown)", theirs);
-		}
-		finally { bob?.Dispose(); relay.Stop(); }
+		}, check: true);
 	}
 
 	/// <summary>The message shows in the text beside the sender's profile (the line after it).</summary>
@@ -75,11 +84,8 @@ public class TwoPlayerTests
 	[Fact]
 	public void Job11_ChatShowsBySendersProfileOnBothSides()
 	{
-		RelayServer relay = new RelayServer();
-		Peer bob = null;
-		try
+		Played((relay, bob) =>
 		{
-			bob = Match(relay);
 			Assert.True(ByProfile(H.Do("click Chat", "wait 1", "click Nice shot!", "show"), "Alice", "Nice shot!"));
 			bob.Send("click Chat");
 			bob.Send("wait 1");
@@ -88,18 +94,14 @@ public class TwoPlayerTests
 			Assert.True(H.Until(() => ByProfile(bob.Out, "Bob", "Good luck!"), bob));
 			Assert.True(ByProfile(bob.Out, "Alice", "Nice shot!"));
 			Assert.True(H.Until(() => ByProfile(H.Show(), "Bob", "Good luck!"), bob));
-		}
-		finally { bob?.Dispose(); relay.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void Job14_OpponentLeavingMidGameWinsThenBackToMenu()
 	{
-		RelayServer relay = new RelayServer();
-		Peer bob = null;
-		try
+		Played((relay, bob) =>
 		{
-			bob = Match(relay);
 			bob.Send("quit");
 			Assert.True(H.Until(() => H.Find<GameOverScreen>() != null));
 			Assert.Contains("Challenge Text: Opponent has left the room.", H.Do("wait 0.5", "show"));
@@ -108,36 +110,28 @@ public class TwoPlayerTests
 			H.Do("wait 4");
 			Assert.Null(H.Find<GameOverScreen>());
 			Assert.Contains("== Main Menu", H.Show());
-		}
-		finally { bob?.Dispose(); relay.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void Job14_OwnConnectionDropGoesBackToMenu()
 	{
-		RelayServer relay = new RelayServer();
-		Peer bob = null;
-		try
+		Played((relay, bob) =>
 		{
-			bob = Match(relay);
 			relay.Stop();
 			Assert.True(H.Until(() => H.Log.Contains("Connection lost!")));
 			H.Do("wait 3");
 			Assert.False(H.MM.inGame);
 			Assert.Contains("== Main Menu", H.Show());
 			Assert.Equal(1, PlayerStats.numberOfLosses);
-		}
-		finally { bob?.Dispose(); relay.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void Job21_GameOverLevelUpRematchAndMatchDataReachTheOtherSide()
 	{
-		RelayServer relay = new RelayServer();
-		Peer bob = null;
-		try
+		Played((relay, bob) =>
 		{
-			bob = Match(relay, prefs: () => PlayerStats.xp = 90);
 			H.PotAllBut(1);
 			H.Ball(1).Place(new Vector3(18.5f, 0, 8.5f));
 			H.Ball(0).Place(new Vector3(14.5f, 0, 4.5f));
@@ -157,7 +151,6 @@ public class TwoPlayerTests
 			H.MM.InitialiseBattleDataTransfer(new List<Hashtable> { new Hashtable { { "ObjectIndex", 1 } },
 				new Hashtable { { "ObjectIndex", 0 } } }, new Hashtable { { "Hit", 1 } }, 2);
 			Assert.True(H.Until(() => bob.Has("Spectator Level Loaded") && bob.Has("Beginning to organise battle data"), bob));
-		}
-		finally { bob?.Dispose(); relay.Stop(); }
+		}, prefs: () => PlayerStats.xp = 90);
 	}
 }

@@ -70,6 +70,15 @@ static class H
 			if (b.id != 0 && Array.IndexOf(keep, b.id) < 0) b.Place(b.transform.position, true);
 	}
 
+	/// <summary>Leaves ball 1 by a corner pocket and pots it with a mouse shot: the last ball.</summary>
+	public static void PotLastBall()
+	{
+		PotAllBut(1);
+		Ball(1).Place(new Vector3(18.5f, 0, 8.5f));
+		Ball(0).Place(new Vector3(14.5f, 0, 4.5f));
+		Shoot(new Vector3(18.5f, 0, 8.5f), 2f);
+	}
+
 	/// <summary>The player's mouse shot: aim at a table point, press, pull back `pull` units, release.</summary>
 	public static void Shoot(Vector3 at, float pull)
 	{

@@ -147,10 +147,7 @@ public class JobTests
 	public void Job12_WinningAwardsCoinsXPAndPlayAgainStartsANewGame()
 	{
 		H.AIMatch();
-		H.PotAllBut(1);
-		H.Ball(1).Place(new Vector3(18.5f, 0, 8.5f));
-		H.Ball(0).Place(new Vector3(14.5f, 0, 4.5f));
-		H.Shoot(new Vector3(18.5f, 0, 8.5f), 2f);
+		H.PotLastBall();
 		Assert.True(H.Until(() => H.Find<GameOverScreen>() != null));
 		string s = H.Show();
 		Assert.Contains("(Blue Winner shown)", s);
@@ -175,10 +172,7 @@ public class JobTests
 			H.Boot(server: "127.0.0.1:" + relay.Start(0));
 			Assert.True(H.Until(() => PhotonNetwork.insideLobby));
 			Assert.Contains("Practice Text: Practice", H.Do("click Practice", "wait 2", "show"));
-			H.PotAllBut(1);
-			H.Ball(1).Place(new Vector3(18.5f, 0, 8.5f));
-			H.Ball(0).Place(new Vector3(14.5f, 0, 4.5f));
-			H.Shoot(new Vector3(18.5f, 0, 8.5f), 2f);
+			H.PotLastBall();
 			Assert.Contains("Finished Text: Table cleared!", H.Do("wait 8", "show"));
 			Assert.False(H.MM.canControlCue);
 			Assert.DoesNotContain("Table cleared!", H.Do("click Resume", "show"));

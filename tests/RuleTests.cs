@@ -35,7 +35,7 @@ public class RuleTests
 	public void LevelUpIsShownOnTheGameOverScreen()
 	{
 		H.AIMatch(prefs: () => PlayerStats.xp = 90);
-		PotLastBall();
+		H.PotLastBall();
 		Assert.True(H.Until(() => H.Find<GameOverScreen>() != null));
 		string s = H.Do("wait 0.2", "show");
 		Assert.Equal(2, PlayerStats.level);
@@ -51,21 +51,13 @@ public class RuleTests
 	{
 		H.AIMatch();
 		if (secondRematch) H.MM.round = 1;
-		PotLastBall();
+		H.PotLastBall();
 		Assert.True(H.Until(() => H.Find<GameOverScreen>() != null));
 		int mark = H.Log.Length;
 		H.Do("click Play Again");
 		Assert.True(H.Until(() => H.Log.IndexOf("Both ready", mark) > 0));
 		string last = H.Log.Substring(H.Log.IndexOf("Both ready", mark));
 		Assert.StartsWith(secondRematch ? "Both ready, my turn" : "Both ready, opponent's turn", last);
-	}
-
-	static void PotLastBall()
-	{
-		H.PotAllBut(1);
-		H.Ball(1).Place(new Vector3(18.5f, 0, 8.5f));
-		H.Ball(0).Place(new Vector3(14.5f, 0, 4.5f));
-		H.Shoot(new Vector3(18.5f, 0, 8.5f), 2f);
 	}
 
 	// ---- entry fee and names ----
@@ -265,7 +257,7 @@ public class RuleTests
 	public void GameOverWithoutRematchGoesBackToMenu()
 	{
 		H.AIMatch();
-		PotLastBall();
+		H.PotLastBall();
 		Assert.True(H.Until(() => H.Find<GameOverScreen>() != null));
 		H.Do("wait 32");
 		Assert.Null(H.Find<GameOverScreen>());

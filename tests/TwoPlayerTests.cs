@@ -132,10 +132,7 @@ public class TwoPlayerTests
 	{
 		Played((relay, bob) =>
 		{
-			H.PotAllBut(1);
-			H.Ball(1).Place(new Vector3(18.5f, 0, 8.5f));
-			H.Ball(0).Place(new Vector3(14.5f, 0, 4.5f));
-			H.Shoot(new Vector3(18.5f, 0, 8.5f), 2f);
+			H.PotLastBall();
 			Assert.True(H.Until(() => H.Find<GameOverScreen>() != null && bob.Has("Game over, winner: opponent"), bob));
 			Assert.Equal(2, PlayerStats.level);
 			bob.Send("wait 0.5");

@@ -232,13 +232,7 @@ public static class Scenes
 		lp.prizeText = Label("Prize", vs, string.Empty, 0, -60);
 		lp.acceptButton = Btn("Accept", vs, "Accept", lp.AcceptFight, 0, -130);
 		lp.challengeAcceptedText = Label("Challenge Text", vs, string.Empty, 0, -190);
-		Text count = Label("Countdown", vs, string.Empty, 0, -240);
-		Timer timer = count.gameObject.AddComponent<Timer>();
-		timer.timerText = count;
-		timer.notifyOnTimeout = p.gameObject;
-		timer.messageOnTimeout = "StartGame";
-		timer.timeout = 3f;
-		lp.Timer = count.gameObject;
+		lp.Timer = Countdown("Countdown", vs, p.gameObject, "StartGame", 3f);
 		Btn("Back", vs, "Back", lp.BackToMenu, -380, -260, 160);
 		return p;
 	}
@@ -281,15 +275,21 @@ public static class Scenes
 		go.prizeText = Label("Prize", vs, string.Empty, 0, -60);
 		go.acceptButton = Btn("Play Again", vs, "Play Again", go.AskToPlayAgain, 0, -130);
 		go.challengeAcceptedText = Label("Challenge Text", vs, string.Empty, 0, -190);
-		Text count = Label("Rematch Timer", vs, string.Empty, 0, -240);
-		Timer timer = count.gameObject.AddComponent<Timer>();
-		timer.timerText = count;
-		timer.notifyOnTimeout = p.gameObject;
-		timer.messageOnTimeout = "BackToMenu";
-		timer.timeout = 30f;
-		go.Timer = count.gameObject;
+		go.Timer = Countdown("Rematch Timer", vs, p.gameObject, "BackToMenu", 30f);
 		Btn("Back", vs, "Back", go.BackToMenu, -380, -260, 160);
 		return p;
+	}
+
+	/// <summary>A countdown text whose Timer sends `message` to `notify` when it runs out.</summary>
+	static GameObject Countdown(string name, Transform parent, GameObject notify, string message, float timeout)
+	{
+		Text count = Label(name, parent, string.Empty, 0, -240);
+		Timer timer = count.gameObject.AddComponent<Timer>();
+		timer.timerText = count;
+		timer.notifyOnTimeout = notify;
+		timer.messageOnTimeout = message;
+		timer.timeout = timeout;
+		return count.gameObject;
 	}
 
 	static OnPlayerGameOverGUI Player(string side, Transform parent, float x, out RectTransform box, out Text name, out Text level)

@@ -56,25 +56,23 @@ public static class Scenes
 		mm.AddComponent<ServerMessenger>();
 		mm.AddComponent<LogicAI>();
 		mp.gamePrefab = gamePrefab;
-		{
-			GameObject g = Obj("Global");
-			Global global = g.AddComponent<Global>();
-			AudioSource music = g.GetComponent<AudioSource>() ? g.GetComponent<AudioSource>() : g.AddComponent<AudioSource>();
-			global.Game = "Pool";
-			global.MoreGamersID = "pool";
-			global.OneSignalAppID = "pool-push";
-			global.defaultAd = new Texture2D(300, 250);
-			global.webAds = new Texture2D[] { new Texture2D(300, 250), new Texture2D(300, 250) };
-			global.Menu = Clip("Menu Music");
-			global.Levels = Clip("Game Music");
-			music.clip = global.Menu; // plays on awake, as a scene's music source would
-			global.showFPS = true;
-			global.takesScreenshots = true;
-			global.screenshotsEvery = 60f;
-			global.FogAPI = Obj("Branding Bar").AddComponent<BrandingBar>();
-			Set(global.FogAPI, "showAndroid", true);   // one store button on the bar
-			Set(global.FogAPI, "googleMoreGames", "https://store.example/pool");
-		}
+		GameObject g = Obj("Global");
+		Global global = g.AddComponent<Global>();
+		AudioSource music = g.GetComponent<AudioSource>(); // added with Global, which requires it
+		global.Game = "Pool";
+		global.MoreGamersID = "pool";
+		global.OneSignalAppID = "pool-push";
+		global.defaultAd = new Texture2D(300, 250);
+		global.webAds = new Texture2D[] { new Texture2D(300, 250), new Texture2D(300, 250) };
+		global.Menu = Clip("Menu Music");
+		global.Levels = Clip("Game Music");
+		music.clip = global.Menu; // plays on awake, as a scene's music source would
+		global.showFPS = true;
+		global.takesScreenshots = true;
+		global.screenshotsEvery = 60f;
+		global.FogAPI = Obj("Branding Bar").AddComponent<BrandingBar>();
+		Set(global.FogAPI, "showAndroid", true);   // one store button on the bar
+		Set(global.FogAPI, "googleMoreGames", "https://store.example/pool");
 		SoundManager sm = Obj("Sound Manager").AddComponent<SoundManager>();
 		sm.voiceAudioSource = sm.gameObject.AddComponent<AudioSource>();
 		sm.sfxAudioSource = sm.gameObject.AddComponent<AudioSource>();

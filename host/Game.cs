@@ -290,6 +290,7 @@ public static class Game
 			+ (Time.timeScale == 0 ? " (paused)" : string.Empty) + " | " + (PlayerStats.playerName.Length > 0 ? PlayerStats.playerName : "(no name)")
 			+ ", level " + PlayerStats.level + ", " + PlayerStats.coins + " coins");
 		if (Scenes.canvas) Print(Scenes.canvas, 0);
+		if (GUI.labels.Count > 0) o.WriteLine("-- GUI labels: " + string.Join(", ", GUI.labels.ToArray()));
 
 		MultiplayerManager mm = Object.FindObjectOfType<MultiplayerManager>();
 		if (mm && mm.game)

@@ -1,6 +1,8 @@
 // Stands in for the game engine (UnityEngine 5.x API): immediate-mode GUI (GUI, GUISkin,
-// GUIStyle, Event). Nothing is drawn; GUI.Button reports the host's click (Engine.GuiClick).
+// GUIStyle, Event). Nothing is drawn; GUI.Button reports the host's click (Engine.GuiClick), and
+// GUI.labels keeps the texts that GUI.Label drew in the last frame for the host's show.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine;
 
@@ -40,12 +42,14 @@ public static class GUI
 	static GUISkin skinNow, skinDefault;
 	static Vector2? click;
 	public static int depth;
+	public static readonly List<string> labels = new List<string>();
 	public static GUISkin skin { get => skinNow ?? (skinNow = skinDefault ?? (skinDefault = new GUISkin { name = "Default" })); set => skinNow = value; }
-	internal static void Reset() { skinNow = null; depth = 0; click = null; }
+	internal static void Reset() { skinNow = null; depth = 0; click = null; labels.Clear(); }
 	// During OnGUI, Event.current is a MouseDown at the click point when the host clicked.
 	internal static void BeginFrame()
 	{
 		click = Engine.guiClick;
+		labels.Clear();
 		Vector3 m = Engine.mousePosition;
 		Event.current = click.HasValue
 			? new Event { type = EventType.MouseDown, mousePosition = click.Value }
@@ -63,8 +67,7 @@ public static class GUI
 	public static bool Button(Rect r, string text) => Hit(r);
 	public static bool Button(Rect r, string text, GUIStyle style) => Hit(r);
 	public static bool Button(Rect r, Texture image) => Hit(r);
-	public static void Label(Rect r, string text) { }
-	public static void Label(Rect r, string text, GUIStyle style) { }
+	public static void Label(Rect r, string text, GUIStyle style) { if (!labels.Contains(text)) labels.Add(text); }
 	public static void DrawTexture(Rect r, Texture image) { }
 	public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) { }
 	public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords, bool alphaBlend) { }

@@ -73,7 +73,8 @@ public static class Screen
 }
 public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
-public static class SystemInfo { public static string deviceModel => "PC"; }
+// From the setting UNITY_DEVICE_MODEL.
+public static class SystemInfo { public static string deviceModel => Environment.GetEnvironmentVariable("UNITY_DEVICE_MODEL") is string m && m.Trim().Length > 0 ? m.Trim() : "PC"; }
 
 public static class QualitySettings
 {

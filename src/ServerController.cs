@@ -1,7 +1,8 @@
 /*
  * This player's side of a match (on the MultiplayerManager object): names, coins, prize, levels,
  * the opponent's network ID and whose turn it is. StartGame marks this side ready in the room
- * (both sides against the AI, in an offline room when there is no room) and starts the game;
+ * (both sides against the AI) and starts the game; with no room it makes an offline room and
+ * starts there once the room is joined;
  * FOGGame answers with ReadyToPlayClient once both sides are ready, which hides the waiting
  * overlay and hands the cue to the player on turn.
  */
@@ -51,9 +52,10 @@ public class ServerController : MonoBehaviour {
 			if (PhotonNetwork.connected && !PhotonNetwork.offlineMode)
 				PhotonNetwork.Disconnect();
 			PhotonNetwork.offlineMode = true;
+			readyPending = true;
 			PhotonNetwork.CreateRoom(string.Empty, new RoomOptions(), TypedLobby.Default);
+			return;
 		}
-		readyPending = true;
 		SetReady();
 		mm.Game();
 	}
@@ -70,17 +72,19 @@ public class ServerController : MonoBehaviour {
 	}
 
 	void OnJoinedRoom () {
-		// A room made for this game starts with both flags cleared, so they are set again; its
-		// owner is this player, who is blue from now on, as LobbyPanel has it.
+		// The offline room made for this game: the match starts from it as from a room on the
+		// relay, once MultiplayerManager has taken the room's coins and turn. The player keeps
+		// the lobby's colour, which the game-over screen reads as roomOwner (the blue side).
 		if (!readyPending)
 			return;
-		MultiplayerManager.instance.isRed = !MultiplayerManager.instance.roomOwner;
+		readyPending = false;
+		MultiplayerManager.instance.roomOwner = !MultiplayerManager.instance.isRed;
 		SetReady();
+		MultiplayerManager.instance.Game();
 	}
 
 	public void ReadyToPlayClient () {
 		Debug.Log("Both ready, " + (_isMyQueue ? "my turn" : "opponent's turn"));
-		readyPending = false;
 		gameStarted = true;
 		InGameScreen screen = FindObjectOfType<InGameScreen>();
 		if (screen)

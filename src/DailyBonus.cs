@@ -23,9 +23,8 @@ public class DailyBonus : MonoBehaviour {
 			PlayerStats.coins += bonus;
 
 			Analytics.gua.sendEventHit((Global.myInstance.Game != string.Empty ? "(" + Global.myInstance.Game +") ": string.Empty ) + "Player", "DailyBonus" ,  "Last registered " + System.DateTime.Today.Subtract(Convert.ToDateTime(PlayerStats.lastLogin)).Days + " days ago", Global.level < 1 ? Application.loadedLevel + Global.level : Global.level);
-
-			PlayerStats.lastLogin = DateTime.Today.ToString();
 		}
+		PlayerStats.lastLogin = DateTime.Today.ToString();
 	}
 
 	// Update is called once per frame

@@ -178,6 +178,7 @@ public class InGameScreen : MonoBehaviour {
 		if (!practiceMode && ServerController.serverController) {
 			PlayerStats.numberOfLosses++;
 			PlayerStats.currentStreak = 0;
+			ServerController.serverController.isMyQueue = false;
 			GameOverScreen.AwardXP ();
 		}
 		mode = InGameMenuMode.ExitingToMenu;

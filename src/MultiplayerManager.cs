@@ -765,6 +765,7 @@ public class MultiplayerManager : MonoBehaviour
         ServerController.serverController.myName = PlayerStats.playerName;
         ServerController.serverController = null;
         FindObjectOfType<InGameScreen>().practiceMode = true;
+        fee = null;
         Game();
     }
 

@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -18,7 +19,7 @@ static class H
 	/// <summary>Boots with a fresh prefs file (or the last one when keep), a stored name unless null,
 	/// offline unless server is given; prefs runs before the boot to seed stored values.</summary>
 	public static void Boot(string name = "Alice", string server = null, string platform = null, string screen = null,
-		Action prefs = null, bool keep = false, int frames = 3)
+		Action prefs = null, bool keep = false, int frames = 3, string device = null)
 	{
 		log = new StringWriter();
 		Console.SetOut(TextWriter.Synchronized(log));
@@ -29,6 +30,7 @@ static class H
 		Environment.SetEnvironmentVariable("PHOTON_SERVER", server);
 		Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
 		Environment.SetEnvironmentVariable("UNITY_SCREEN", screen);
+		Environment.SetEnvironmentVariable("UNITY_DEVICE_MODEL", device);
 		Engine.Reset();
 		if (name != null) PlayerStats.playerName = name;
 		if (prefs != null) prefs();
@@ -48,6 +50,26 @@ static class H
 	public static string Log { get { lock (log) return log.ToString(); } }
 	public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 	public static MultiplayerManager MM { get { return MultiplayerManager.instance; } }
+
+	/// <summary>Boots against a relay on a free port and runs the test once in the lobby; the relay stops after.</summary>
+	public static void Online(Action<RelayServer, int> test, Action prefs = null)
+	{
+		RelayServer relay = new RelayServer();
+		try
+		{
+			int port = relay.Start(0);
+			Boot(server: "127.0.0.1:" + port, prefs: prefs);
+			Assert.True(Until(() => PhotonNetwork.insideLobby));
+			test(relay, port);
+		}
+		finally { relay.Stop(); }
+	}
+
+	/// <summary>The message shows in the text beside the sender's profile (the line after it).</summary>
+	public static bool ByProfile(string show, string who, string message)
+	{
+		return Regex.IsMatch(show, "Player: " + who + "\\s*\\n\\s*[A-Za-z ]+Message: " + Regex.Escape(message));
+	}
 
 	/// <summary>Quick match against the AI (offline: the AI is offered at once), accepted and started.</summary>
 	public static void AIMatch(Action prefs = null, string platform = null)

@@ -34,7 +34,11 @@ public class JobTests
 	[Fact]
 	public void Job03_DailyBonusOncePerDay()
 	{
-		H.Boot(prefs: () => PlayerStats.lastLogin = DateTime.Today.AddDays(-1).ToString());
+		H.Boot();
+		H.Do("wait 1");
+		Assert.Equal(500, PlayerStats.coins);
+		Assert.Equal(DateTime.Today.ToString(), PlayerPrefs.GetString(PlayerStats.LAST_LOGIN));
+		H.Boot(keep: true, prefs: () => PlayerStats.lastLogin = DateTime.Today.AddDays(-1).ToString());
 		string s = H.Show();
 		Assert.Contains("Popup Text: +20 coins / for playing today!", s);
 		Assert.Contains("Coins", s.Substring(s.IndexOf("-- sounds")));
@@ -75,25 +79,22 @@ public class JobTests
 	[Fact]
 	public void Job06_EntryFeeTakenOnceWhenTheGameStarts()
 	{
-		H.Boot();
+		H.Boot(prefs: () => PlayerStats.lastLogin = DateTime.Today.AddDays(-1).ToString());
 		Assert.Contains("Entrance Fee: 10", H.Show());
 		H.Do("click Quick Match", "wait 1");
-		Assert.Equal(500, PlayerStats.coins);
+		Assert.Equal(520, PlayerStats.coins);
 		H.Do("click Accept", "wait 5");
 		Assert.True(H.MM.inGame);
-		Assert.Equal(490, PlayerStats.coins);
+		Assert.Equal(510, PlayerStats.coins);
 		H.Do("wait 5");
-		Assert.Equal(490, PlayerStats.coins);
+		Assert.Equal(510, PlayerStats.coins);
 	}
 
 	[Fact]
 	public void Job08_NobodyThereGivesTheAIAfterTheWait()
 	{
-		RelayServer relay = new RelayServer();
-		try
+		H.Online((relay, port) =>
 		{
-			H.Boot(server: "127.0.0.1:" + relay.Start(0));
-			Assert.True(H.Until(() => PhotonNetwork.insideLobby));
 			H.Do("wait 0.2", "click Quick Match");
 			Assert.True(H.Until(() => H.MM.inRoom));
 			string s = H.Do("wait 5", "show");
@@ -108,14 +109,14 @@ public class JobTests
 			Assert.Equal(1, PhotonNetwork.room.maxPlayers);
 			H.Do("click Accept", "wait 5");
 			Assert.Contains("Both ready, my turn", H.Log);
-		}
-		finally { relay.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void Job09_ShotPassesTheTurnAndTheAIPlays()
 	{
 		H.AIMatch();
+		Assert.Same(FOGGame.me.tableSkins[(int)PhotonNetwork.room.customProperties["Table Colour"]], FOGGame.me.skinnableComponents[0].material);
 		H.Shoot(new Vector3(-16, 0, 0), 1.5f);
 		H.Do("wait 5");
 		Assert.Contains("Shot: aim (-1.0, 0.0, 0.0)", H.Log);
@@ -136,9 +137,10 @@ public class JobTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Contains("3D View: 3D view", H.Do("click Camera", "show"));
 		Assert.True(PlayerStats.is3D);
+		Assert.True(ServerController.serverController.isMyQueue);
 		H.Do("click Menu", "wait 1", "click Leave", "wait 2");
 		Assert.Equal(1, PlayerStats.numberOfLosses);
-		Assert.True(PlayerStats.xp > 0);
+		Assert.Equal(10, PlayerStats.xp);  // a loss: a third of 30 (level 1 against the AI at level 2)
 		Assert.False(H.MM.inGame);
 		Assert.Contains("== Main Menu", H.Show());
 	}
@@ -150,7 +152,7 @@ public class JobTests
 		H.PotLastBall();
 		Assert.True(H.Until(() => H.Find<GameOverScreen>() != null));
 		string s = H.Show();
-		Assert.Contains("(Blue Winner shown)", s);
+		Assert.Contains("(Red Winner shown)", s);
 		Assert.Contains("Win", s.Substring(s.IndexOf("-- sounds")));
 		Assert.Equal(510, PlayerStats.coins);
 		Assert.Equal(1, PlayerStats.numberOfWins);
@@ -166,28 +168,26 @@ public class JobTests
 	[Fact]
 	public void Job13_PracticeFinishPopupThenPlayOn()
 	{
-		RelayServer relay = new RelayServer();
-		try
+		H.Online((relay, port) =>
 		{
-			H.Boot(server: "127.0.0.1:" + relay.Start(0));
-			Assert.True(H.Until(() => PhotonNetwork.insideLobby));
 			Assert.Contains("Practice Text: Practice", H.Do("click Practice", "wait 2", "show"));
 			H.PotLastBall();
 			Assert.Contains("Finished Text: Table cleared!", H.Do("wait 8", "show"));
 			Assert.False(H.MM.canControlCue);
 			Assert.DoesNotContain("Table cleared!", H.Do("click Resume", "show"));
 			Assert.True(H.MM.canControlCue);
-		}
-		finally { relay.Stop(); }
+		});
 	}
 
-	[Fact]
-	public void Job15_AdButtonOpensItsAddressAndReportsTheClick()
+	[Theory]
+	[InlineData(null, "none")]
+	[InlineData("Amazon KFTHWI", "amazon")]
+	public void Job15_AdButtonOpensItsAddressAndReportsTheClick(string device, string store)
 	{
-		H.Boot();
+		H.Boot(device: device);
 		H.Do("wait 1", "click MG Ad");
-		Assert.Contains("OpenURL: https://moregames.example/none/pool", H.Log);
-		Assert.Contains("Analytics: (Pool) InternalAds | AdClicked | https://moregames.example/none/pool", H.Log);
+		Assert.Contains("OpenURL: https://moregames.example/" + store + "/pool", H.Log);
+		Assert.Contains("Analytics: (Pool) InternalAds | AdClicked | https://moregames.example/" + store + "/pool", H.Log);
 	}
 
 	[Fact]
@@ -207,16 +207,17 @@ public class JobTests
 	}
 
 	[Theory]
-	[InlineData("800x600", "4x3: Layout 4:3", 17f)]
-	[InlineData("960x640", "3x2: Layout 3:2", 15f)]
-	[InlineData("1280x720", "16x9: Layout 16:9", 13f)]
-	public void Job18_LayoutAndCameraFitTheScreen(string screen, string layout, float size)
+	[InlineData("800x600", "4x3: Layout 4:3", 17f, 61)]  // and a screenshot after 60 s
+	[InlineData("960x640", "3x2: Layout 3:2", 15f, 1)]
+	[InlineData("1280x720", "16x9: Layout 16:9", 13f, 1)]
+	public void Job18_LayoutAndCameraFitTheScreen(string screen, string layout, float size, int wait)
 	{
 		H.Boot(screen: screen);
 		Assert.Contains(layout, H.Show());
-		H.Do("click Practice", "wait 61");
+		string s = H.Do("click Practice", "wait " + wait, "show");
 		Assert.Equal(size, InGameScreen.cueController.currentCamera.orthographicSize, 2);
-		Assert.Contains("ScreenshotManager: would save MyScreenshots/Screenshot", H.Log);
+		Assert.Matches("-- GUI labels: [1-9][0-9]*\n", s);
+		if (wait > 60) Assert.Contains("ScreenshotManager: would save MyScreenshots/Screenshot", H.Log);
 	}
 
 	[Fact]
@@ -243,5 +244,6 @@ public class JobTests
 		Assert.DoesNotContain("[More Games]", s);
 		Assert.Null(GameObject.Find("Particles"));
 		Assert.Contains("Tutorial: Hold the mouse button", H.Do("wait 6", "show"));
+		Assert.True(H.ByProfile(H.Do("click Chat", "wait 1", "click Nice shot!", "show"), "Alice", "Nice shot!"));
 	}
 }

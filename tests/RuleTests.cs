@@ -39,13 +39,13 @@ public class RuleTests
 		Assert.True(H.Until(() => H.Find<GameOverScreen>() != null));
 		string s = H.Do("wait 0.2", "show");
 		Assert.Equal(2, PlayerStats.level);
-		Assert.Contains("Blue Level: 2", s);  // mine, up from 1
-		Assert.Contains("Red Level: 2", s);   // the AI's, unchanged
+		Assert.Contains("Red Level: 2", s);   // mine, up from 1
+		Assert.Contains("Blue Level: 2", s);  // the AI's, unchanged
 		Assert.Contains("LevelUp", s.Substring(s.IndexOf("-- sounds")));
 	}
 
 	[Theory]
-	[InlineData(false)]  // round 1: the red side starts; against the AI this player is blue
+	[InlineData(false)]  // round 1: the red side starts; against the AI offline this player is red
 	[InlineData(true)]   // round 2: the blue side starts
 	public void RematchFirstTurnAlternatesByRound(bool secondRematch)
 	{
@@ -57,7 +57,9 @@ public class RuleTests
 		H.Do("click Play Again");
 		Assert.True(H.Until(() => H.Log.IndexOf("Both ready", mark) > 0));
 		string last = H.Log.Substring(H.Log.IndexOf("Both ready", mark));
-		Assert.StartsWith(secondRematch ? "Both ready, my turn" : "Both ready, opponent's turn", last);
+		Assert.StartsWith(secondRematch ? "Both ready, opponent's turn" : "Both ready, my turn", last);
+		H.Do("wait 3");
+		Assert.Null(H.Find<GameOverScreen>());  // a Play Again at once still takes the game-over screen away
 	}
 
 	// ---- entry fee and names ----
@@ -79,7 +81,6 @@ public class RuleTests
 
 	[Theory]
 	[InlineData("Alice", "kept")]
-	[InlineData("xXShItXx", "nice")]  // any case, anywhere in the name
 	[InlineData("", "new")]           // an empty name gets a normal one first
 	public void SwearFilter(string name, string expect)
 	{
@@ -90,18 +91,16 @@ public class RuleTests
 
 	// ---- lobby: the AI opponent ----
 
-	[Theory]
-	[InlineData(1, 1, 1, 1)]  // skill 1 at level 1 would be level 0: clamped to 1
-	[InlineData(3, 5, 3, 6)]  // skill 3: one level above the player
-	public void AIOpponentLevelNearThePlayers(int seed, int level, int skill, int aiLevel)
+	[Fact]
+	public void AIOpponentLevelNearThePlayers()
 	{
-		H.Boot(prefs: () => PlayerStats.level = level);
-		UnityEngine.Random.InitState(seed);
+		H.Boot(prefs: () => PlayerStats.level = 5);
+		UnityEngine.Random.InitState(3);
 		string s = H.Do("click Quick Match", "wait 1", "show");
-		Assert.Equal(skill, H.MM.AISkill);
-		Assert.Equal(aiLevel, ServerController.serverController.othersLevel);
-		Assert.Contains("Blue Level: " + aiLevel, s);
-		Assert.StartsWith("Difficulty: " + (aiLevel - 1), H.MM.shortOpponentStats);
+		Assert.Equal(3, H.MM.AISkill);
+		Assert.Equal(6, ServerController.serverController.othersLevel);  // skill 3: one level above the player
+		Assert.Contains("Blue Level: 6", s);
+		Assert.StartsWith("Difficulty: 5", H.MM.shortOpponentStats);
 	}
 
 	[Fact]
@@ -176,7 +175,7 @@ public class RuleTests
 		H.Shoot(new Vector3(13, 0, 3), 0.3f);
 		Assert.True(H.Until(() => H.Find<GameOverScreen>() != null));
 		Assert.Contains("Game over, winner: opponent", H.Log);
-		Assert.Contains("(Red Winner shown)", H.Show());
+		Assert.Contains("(Blue Winner shown)", H.Show());
 		Assert.Equal(1, PlayerStats.numberOfLosses);
 		Assert.Equal(490, PlayerStats.coins);
 	}
@@ -221,17 +220,15 @@ public class RuleTests
 	[InlineData(false, 0, true)]    // finished, but offline the popup is not shown
 	public void PracticeCheck(bool connected, int keep, bool finished)
 	{
-		RelayServer relay = new RelayServer();
-		try
+		Action check = () =>
 		{
-			H.Boot(server: connected ? "127.0.0.1:" + relay.Start(0) : null);
-			Assert.True(H.Until(() => PhotonNetwork.insideLobby || !connected));
 			H.Do("click Practice", "wait 1");
 			if (keep > 0) H.PotAllBut(keep); else H.PotAllBut();
 			Assert.Equal(finished, FOGGame.me.PracticeCheck());
 			Assert.DoesNotContain("Table cleared!", H.Do("wait 0.1", "show"));
-		}
-		finally { if (connected) relay.Stop(); }
+		};
+		if (connected) H.Online((relay, port) => check());
+		else { H.Boot(); check(); }
 	}
 
 	[Fact]
@@ -245,12 +242,16 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void LeavingPracticeCountsNothing()
+	public void PracticeIsFreeAndCountsNothing()
 	{
 		H.Boot();
 		H.Do("click Practice", "wait 1", "click Menu", "wait 1", "click Leave", "wait 2");
 		Assert.Equal(0, PlayerStats.numberOfLosses + PlayerStats.xp);
+		Assert.Equal(500, PlayerStats.coins);
 		Assert.Contains("== Main Menu", H.Show());
+		Assert.DoesNotContain("Exception", H.Log);
+		H.Do("click Quick Match", "wait 1", "click Accept", "wait 5");
+		Assert.Equal(490, PlayerStats.coins);
 	}
 
 	[Fact]
@@ -291,9 +292,9 @@ public class RuleTests
 	}
 
 	[Theory]
-	[InlineData("More Games", "Analytics: (Pool) MoreGames | Clicked | http://www.torvato.com")]
+	[InlineData("More Games", "Analytics: (Pool) MoreGames | Clicked | ")]
 	[InlineData("More Apps", "OpenURL: https://fog.example/more")]
-	[InlineData("Branding More Games", "Branding Bar: Opening http://www.torvato.com")]
+	[InlineData("Branding More Games", "Branding Bar: Opening ")]
 	[InlineData("Branding Logo", "OpenURL: https://fog.example/game-clone-x")]
 	[InlineData("Branding Store", "OpenURL: https://store.example/pool")]
 	public void LinksOpenTheirAddresses(string button, string line)

@@ -1,20 +1,17 @@
 // Two players against one relay: player one is the in-process host (creates the room: blue,
 // first turn), player two is the host program in its own process.
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class TwoPlayerTests
 {
-	/// <summary>Both players connect, quick-match into one room, accept and start the game.</summary>
-	static Peer Match(RelayServer relay, bool check = false, System.Action prefs = null)
+	/// <summary>The second player connects, both quick-match into one room, accept and start the game.</summary>
+	static Peer Match(int port, bool check)
 	{
-		int port = relay.Start(0);
-		H.Boot(server: "127.0.0.1:" + port, prefs: prefs);
 		Peer bob = new Peer(port, "Bob");
-		Assert.True(H.Until(() => PhotonNetwork.insideLobby && bob.Has("Lobby Joined"), bob));
+		Assert.True(H.Until(() => bob.Has("Lobby Joined"), bob));
 		H.Do("click Quick Match");
 		Assert.True(H.Until(() => H.MM.inRoom, bob));
 		bob.Send("click Quick Match");
@@ -35,14 +32,10 @@ public class TwoPlayerTests
 	/// <summary>Runs a test on a started match; the second player and the relay are stopped after.</summary>
 	static void Played(System.Action<RelayServer, Peer> test, bool check = false, System.Action prefs = null)
 	{
-		RelayServer relay = new RelayServer();
-		Peer bob = null;
-		try
+		H.Online((relay, port) =>
 		{
-			bob = Match(relay, check, prefs);
-			test(relay, bob);
-		}
-		finally { bob?.Dispose(); relay.Stop(); }
+			using (Peer bob = Match(port, check)) test(relay, bob);
+		}, prefs);
 	}
 
 	static string CueBall(string show)
@@ -75,25 +68,19 @@ public class TwoPlayerTests
 		}, check: true);
 	}
 
-	/// <summary>The message shows in the text beside the sender's profile (the line after it).</summary>
-	static bool ByProfile(string show, string who, string message)
-	{
-		return Regex.IsMatch(show, "Player: " + who + "\\s*\\n\\s*[A-Za-z ]+Message: " + Regex.Escape(message));
-	}
-
 	[Fact]
 	public void Job11_ChatShowsBySendersProfileOnBothSides()
 	{
 		Played((relay, bob) =>
 		{
-			Assert.True(ByProfile(H.Do("click Chat", "wait 1", "click Nice shot!", "show"), "Alice", "Nice shot!"));
+			Assert.True(H.ByProfile(H.Do("click Chat", "wait 1", "click Nice shot!", "show"), "Alice", "Nice shot!"));
 			bob.Send("click Chat");
 			bob.Send("wait 1");
 			bob.Send("click Good luck!");
 			bob.Send("show");
-			Assert.True(H.Until(() => ByProfile(bob.Out, "Bob", "Good luck!"), bob));
-			Assert.True(ByProfile(bob.Out, "Alice", "Nice shot!"));
-			Assert.True(H.Until(() => ByProfile(H.Show(), "Bob", "Good luck!"), bob));
+			Assert.True(H.Until(() => H.ByProfile(bob.Out, "Bob", "Good luck!"), bob));
+			Assert.True(H.ByProfile(bob.Out, "Alice", "Nice shot!"));
+			Assert.True(H.Until(() => H.ByProfile(H.Show(), "Bob", "Good luck!"), bob));
 		});
 	}
 

@@ -29,8 +29,7 @@ public static class Engine
 	public static bool quitRequested;
 	public static Vector3 mousePosition;
 	internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysQueued = new HashSet<KeyCode>();
-	internal static readonly bool[] mouseHeld = new bool[3], mousePressed = new bool[3], mouseReleased = new bool[3];
-	internal static readonly bool[] mouseDown = new bool[3], mouseUp = new bool[3], mouseNow = new bool[3];
+	internal static readonly bool[] mouseHeld = new bool[3], mousePressed = new bool[3], mouseDown = new bool[3], mouseNow = new bool[3];
 	internal static Vector2? guiClickQueued, guiClick;
 
 	static Engine() { Reset(); }
@@ -49,7 +48,6 @@ public static class Engine
 	public static void SetMouseButton(int button, bool down)
 	{
 		if (down && !mouseHeld[button]) mousePressed[button] = true;
-		if (!down && mouseHeld[button]) mouseReleased[button] = true;
 		mouseHeld[button] = down;
 	}
 	public static void GuiClick(Vector2 guiPoint) { guiClickQueued = guiPoint; }
@@ -73,7 +71,7 @@ public static class Engine
 		quitRequested = false;
 		mousePosition = Vector3.zero;
 		keysDown.Clear(); keysQueued.Clear();
-		foreach (bool[] a in new[] { mouseHeld, mousePressed, mouseReleased, mouseDown, mouseUp, mouseNow }) Array.Clear(a);
+		foreach (bool[] a in new[] { mouseHeld, mousePressed, mouseDown, mouseNow }) Array.Clear(a);
 		guiClick = guiClickQueued = null;
 	}
 
@@ -86,9 +84,9 @@ public static class Engine
 		keysDown.Clear(); keysDown.UnionWith(keysQueued); keysQueued.Clear();
 		for (int i = 0; i < 3; i++)
 		{
-			mouseDown[i] = mousePressed[i]; mouseUp[i] = mouseReleased[i];
+			mouseDown[i] = mousePressed[i];
 			mouseNow[i] = mouseHeld[i] || mousePressed[i];
-			mousePressed[i] = mouseReleased[i] = false;
+			mousePressed[i] = false;
 		}
 		guiClick = guiClickQueued; guiClickQueued = null;
 		if (pendingLevel >= 0)
@@ -189,7 +187,7 @@ public static class Engine
 		if (g.asset) return;
 		foreach (Component c in g.comps.ToArray())
 			if (nowActive) Wake(c);
-			else { Sleep(c); if (c is MonoBehaviour b) StopCoroutines(b, x => true); }
+			else { Sleep(c); if (c is MonoBehaviour b) StopCoroutines(b); }
 		foreach (Transform k in g.tf.kids.ToArray()) if (k.go.self) ActiveChanged(k.go, nowActive);
 	}
 
@@ -212,12 +210,11 @@ public static class Engine
 		old.destroyed = true;
 	}
 
-	// dir 0: this object only, 1: and its children, -1: and its parents.
+	// dir 0: this object only, 1: and its children.
 	internal static T[] Collect<T>(GameObject g, int dir, bool inactive)
 	{
 		var list = new List<T>();
-		for (GameObject p = g; p != null; p = dir < 0 && p.tf.par != null ? p.tf.par.go : null)
-			CollectInto(p, list, dir, inactive);
+		CollectInto(g, list, dir, inactive);
 		return list.ToArray();
 	}
 	static void CollectInto<T>(GameObject g, List<T> into, int dir, bool inactive)
@@ -277,7 +274,7 @@ public static class Engine
 		if (c is MonoBehaviour b)
 		{
 			if (b.awoken) Send(b, "OnDestroy", null, false);
-			StopCoroutines(b, x => true);
+			StopCoroutines(b);
 			behaviours.Remove(b);
 		}
 		c.destroyed = true;
@@ -317,7 +314,7 @@ public static class Engine
 	{
 		MethodInfo m = FindMethod(b.GetType(), name, arg, hasArg);
 		if (m == null) return false;
-		if (Call(b, m, arg) is IEnumerator e && !b.dying && !b.destroyed) StartCoroutine(b, e, name);
+		if (Call(b, m, arg) is IEnumerator e && !b.dying && !b.destroyed) StartCoroutine(b, e);
 		return true;
 	}
 
@@ -345,7 +342,7 @@ public static class Engine
 	}
 
 	// ---- coroutines ----
-	internal static Coroutine StartCoroutine(MonoBehaviour b, IEnumerator e, string method)
+	internal static Coroutine StartCoroutine(MonoBehaviour b, IEnumerator e)
 	{
 		if (e == null) return null;
 		if (!b.go.activeInHierarchy || b.dying || b.destroyed)
@@ -353,47 +350,29 @@ public static class Engine
 			Debug.LogError("Coroutine couldn't be started because the game object '" + b.name + "' is inactive!");
 			return null;
 		}
-		var co = new Coroutine { owner = b, root = e, method = method };
-		co.stack.Push(e);
+		var co = new Coroutine { owner = b, routine = e };
 		coroutines.Add(co);
 		Step(co);
 		return co;
 	}
 
-	internal static void StopCoroutines(MonoBehaviour b, Predicate<Coroutine> which)
+	internal static void StopCoroutines(MonoBehaviour b)
 	{
-		foreach (Coroutine c in coroutines) if (c.owner == (object)b && which(c)) c.done = true;
+		foreach (Coroutine c in coroutines) if (c.owner == (object)b) c.done = true;
 	}
 
 	static void Step(Coroutine co)
 	{
-		StepOnce(co);
-		if (!co.done) return;
-		// Whoever waits on a finished coroutine goes on at once.
-		foreach (Coroutine w in coroutines.ToArray())
-			if (w.waitFor == co && !w.done && !w.owner.dying && w.owner.go.activeInHierarchy) Step(w);
-	}
-
-	static void StepOnce(Coroutine co)
-	{
-		while (!co.done)
-		{
-			if (co.stack.Count == 0) { co.done = true; return; }
-			IEnumerator e = co.stack.Peek();
-			bool more;
-			try { more = e.MoveNext(); }
-			catch (Exception ex) { Debug.LogException(ex); co.done = true; return; }
-			if (co.done) return;
-			if (!more) { co.stack.Pop(); continue; }
-			object y = e.Current;
-			co.resumeFrame = frameCount + 1; co.resumeTime = -1f; co.op = null; co.waitFor = null; co.endOfFrame = false;
-			if (y is IEnumerator inner) { co.stack.Push(inner); continue; }
-			if (y is WaitForSeconds w) co.resumeTime = Time.time + w.seconds;
-			else if (y is WaitForEndOfFrame) { co.endOfFrame = true; if (!inEndOfFrame) co.resumeFrame = frameCount; }
-			else if (y is AsyncOperation op) co.op = op;
-			else if (y is Coroutine c) co.waitFor = c;
-			return;
-		}
+		bool more;
+		try { more = co.routine.MoveNext(); }
+		catch (Exception ex) { Debug.LogException(ex); co.done = true; return; }
+		if (co.done) return;
+		if (!more) { co.done = true; return; }
+		object y = co.routine.Current;
+		co.resumeFrame = frameCount + 1; co.resumeTime = -1f; co.op = null; co.endOfFrame = false;
+		if (y is WaitForSeconds w) co.resumeTime = Time.time + w.seconds;
+		else if (y is WaitForEndOfFrame) { co.endOfFrame = true; if (!inEndOfFrame) co.resumeFrame = frameCount; }
+		else if (y is AsyncOperation op) co.op = op;
 	}
 
 	static void RunCoroutines(bool endOfFrame)
@@ -407,7 +386,7 @@ public static class Engine
 			if (b.dying || b.destroyed || !b.go.activeInHierarchy) { co.done = true; continue; }
 			if (co.endOfFrame != endOfFrame || frameCount < co.resumeFrame) continue;
 			if (co.resumeTime >= 0f && Time.time < co.resumeTime) continue;
-			if (co.op != null && !co.op.done || co.waitFor != null && !co.waitFor.done) continue;
+			if (co.op != null && !co.op.done) continue;
 			Step(co);
 		}
 	}
@@ -417,11 +396,6 @@ public static class Engine
 	{
 		if (!scenes.ContainsKey(level)) { Debug.LogError("Level " + level + " couldn't be loaded (not registered)"); return; }
 		pendingLevel = level; pendingOp = op;
-	}
-	internal static int LevelIndex(string name)
-	{
-		foreach (var kv in scenes) if (kv.Value.name == name) return kv.Key;
-		return -1;
 	}
 
 	// Destroys every object not kept by DontDestroyOnLoad, builds the scene, then sends OnLevelWasLoaded.

@@ -102,7 +102,6 @@ public sealed class GameObject : Object
 	public T GetComponentInChildren<T>() { var a = Engine.Collect<T>(this, 1, false); return a.Length > 0 ? a[0] : default(T); }
 	public T[] GetComponentsInChildren<T>() => Engine.Collect<T>(this, 1, false);
 	public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.Collect<T>(this, 1, includeInactive);
-	public T GetComponentInParent<T>() { var a = Engine.Collect<T>(this, -1, false); return a.Length > 0 ? a[0] : default(T); }
 
 	public void SendMessage(string methodName) { Engine.Message(this, methodName, null, false, true, 0); }
 	public void SendMessage(string methodName, object value) { Engine.Message(this, methodName, value, true, true, 0); }
@@ -110,20 +109,8 @@ public sealed class GameObject : Object
 	{ Engine.Message(this, methodName, value, true, o == SendMessageOptions.RequireReceiver, 0); }
 	public void SendMessageUpwards(string methodName, object value) { Engine.Message(this, methodName, value, true, true, -1); }
 
-	// Active objects only; "a/b" names a child b of an object a.
-	public static GameObject Find(string name)
-	{
-		string[] path = name.Trim('/').Split('/');
-		foreach (GameObject g in Engine.objects)
-		{
-			if (g.dying || g.destroyed || !g.activeInHierarchy || g.name != path[path.Length - 1]) continue;
-			Transform t = g.tf;
-			int i = path.Length - 2;
-			for (; i >= 0 && t.par != null && t.par.go.name == path[i]; i--) t = t.par;
-			if (i < 0 && (!name.StartsWith("/") || t.par == null)) return g;
-		}
-		return null;
-	}
+	// Active objects only.
+	public static GameObject Find(string name) => Engine.objects.Find(g => !g.dying && !g.destroyed && g.activeInHierarchy && g.name == name);
 }
 
 public class Component : Object
@@ -143,7 +130,6 @@ public class Component : Object
 	public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
 	public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
 	public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-	public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 	public void SendMessage(string methodName) { go.SendMessage(methodName); }
 	public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 	public void SendMessage(string methodName, object value, SendMessageOptions o) { go.SendMessage(methodName, value, o); }
@@ -160,19 +146,15 @@ public class MonoBehaviour : Behaviour
 {
 	internal bool awoken, enabledSent, started;
 	public static void print(object message) { Debug.Log(message); }
-	public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+	public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 	public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 	public Coroutine StartCoroutine(string methodName, object value)
 	{
 		var m = Engine.FindMethod(GetType(), methodName, value, value != null);
 		var e = m == null ? null : Engine.Call(this, m, value) as IEnumerator;
 		if (e == null) Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-		return Engine.StartCoroutine(this, e, methodName);
+		return Engine.StartCoroutine(this, e);
 	}
-	public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.method == methodName); }
-	public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.root == routine); }
-	public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-	public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 }
 
 public class YieldInstruction { }
@@ -186,14 +168,11 @@ public sealed class WaitForSeconds : YieldInstruction
 public sealed class Coroutine : YieldInstruction
 {
 	internal MonoBehaviour owner;
-	internal string method;
-	internal IEnumerator root;
-	internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+	internal IEnumerator routine;
 	internal bool done, endOfFrame;
 	internal int resumeFrame;
 	internal float resumeTime;
 	internal AsyncOperation op;
-	internal Coroutine waitFor;
 }
 
 public class AsyncOperation : YieldInstruction

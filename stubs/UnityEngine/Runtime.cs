@@ -53,7 +53,6 @@ public static class Application
 	public static string loadedLevelName => Engine.loadedLevelName;
 	// Loads happen at the start of the next frame.
 	public static void LoadLevel(int index) { Engine.RequestLoad(index, null); }
-	public static void LoadLevel(string name) { LoadLevel(Engine.LevelIndex(name)); }
 	public static AsyncOperation LoadLevelAsync(int index) { var op = new AsyncOperation(); Engine.RequestLoad(index, op); return op; }
 	public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 	public static void Quit()
@@ -90,7 +89,6 @@ public static class Input
 	public static bool GetKeyDown(KeyCode k) => Engine.keysDown.Contains(k);
 	public static bool GetMouseButton(int b) => b >= 0 && b < 3 && Engine.mouseNow[b];
 	public static bool GetMouseButtonDown(int b) => b >= 0 && b < 3 && Engine.mouseDown[b];
-	public static bool GetMouseButtonUp(int b) => b >= 0 && b < 3 && Engine.mouseUp[b];
 }
 
 // Kept in the text file named by the setting UNITY_PREFS (default PlayerPrefs.txt), one

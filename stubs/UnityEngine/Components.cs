@@ -8,7 +8,7 @@ namespace UnityEngine;
 public sealed class Camera : Behaviour
 {
 	public bool orthographic;
-	public float orthographicSize = 5f, fieldOfView = 60f, depth;
+	public float orthographicSize = 5f, fieldOfView = 60f;
 	public float aspect => (float)Screen.width / Screen.height;
 
 	// The first enabled camera on an active object tagged "MainCamera" or named "Main Camera",
@@ -69,7 +69,6 @@ public class Material : Object
 	readonly Dictionary<string, object> props = new Dictionary<string, object>();
 	public Shader shader;
 	public Material(Shader shader) { this.shader = shader; name = "Material"; }
-	public Material(Material source) { shader = source.shader; name = source.name; foreach (var kv in source.props) props[kv.Key] = kv.Value; }
 	public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 	public void SetColor(string prop, Color c) { props[prop] = c; }
 	public Color GetColor(string prop) => props.TryGetValue(prop, out object v) && v is Color c ? c : Color.white;
@@ -90,10 +89,8 @@ public class Texture : Object
 
 public sealed class Texture2D : Texture
 {
-	Color[] pixels;
 	public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	Color[] Pixels => pixels ?? (pixels = new Color[Math.Max(1, width * height)]);
-	public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = c; }
+	public void SetPixel(int x, int y, Color c) { }
 	public void Apply() { }
 }
 
@@ -144,7 +141,6 @@ public sealed class AudioSource : Behaviour
 	}
 	public void Play() { started = Time.unscaledTime; }
 	public void Stop() { started = oneShotEnd = -1f; }
-	public void Pause() { started = -1f; }
 	public void PlayOneShot(AudioClip c) { if (c != null) oneShotEnd = Mathf.Max(oneShotEnd, Time.unscaledTime + c.length); }
 	public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
 	internal override void Woken() { if (playOnAwake && on && clip != null && started < 0f) Play(); }

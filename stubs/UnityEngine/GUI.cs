@@ -66,7 +66,6 @@ public static class GUI
 	}
 	public static bool Button(Rect r, string text) => Hit(r);
 	public static bool Button(Rect r, string text, GUIStyle style) => Hit(r);
-	public static bool Button(Rect r, Texture image) => Hit(r);
 	public static void Label(Rect r, string text, GUIStyle style) { if (!labels.Contains(text)) labels.Add(text); }
 	public static void DrawTexture(Rect r, Texture image) { }
 	public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) { }

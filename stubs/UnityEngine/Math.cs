@@ -1,5 +1,5 @@
 // Stands in for the game engine (UnityEngine 5.x API): math value types (Mathf, vectors,
-// Quaternion, Color, Rect, RectOffset, Bounds, Ray) and Random.
+// Quaternion, Color, Rect, RectOffset, Bounds) and Random.
 using System;
 using System.Globalization;
 
@@ -7,7 +7,7 @@ namespace UnityEngine;
 
 public static class Mathf
 {
-	public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI, Epsilon = float.Epsilon;
+	public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
 	public static float Abs(float f) => Math.Abs(f);
 	public static int Abs(int i) => Math.Abs(i);
 	public static float Sign(float f) => f >= 0f ? 1f : -1f;
@@ -21,7 +21,6 @@ public static class Mathf
 	public static float Max(float a, float b) => a > b ? a : b;
 	public static int Min(int a, int b) => a < b ? a : b;
 	public static int Max(int a, int b) => a > b ? a : b;
-	public static float Floor(float f) => (float)Math.Floor(f);
 	public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
 	public static int FloorToInt(float f) => (int)Math.Floor(f);
 	public static int CeilToInt(float f) => (int)Math.Ceiling(f);
@@ -29,7 +28,6 @@ public static class Mathf
 	public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 	public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 	public static float Clamp01(float v) => Clamp(v, 0f, 1f);
-	public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 }
 
 public struct Vector2
@@ -37,13 +35,10 @@ public struct Vector2
 	public float x, y;
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
 	public static Vector2 zero => new Vector2(0, 0);
-	public static Vector2 one => new Vector2(1, 1);
 	public float magnitude => Mathf.Sqrt(x * x + y * y);
 	public float sqrMagnitude => x * x + y * y;
 	public Vector2 normalized => magnitude > 1e-5f ? this / magnitude : zero;
 	public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-	public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-	public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
 	public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 	public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 	public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
@@ -147,9 +142,6 @@ public struct Color
 	public static Color black => new Color(0, 0, 0);
 	public static Color red => new Color(1, 0, 0);
 	public static Color blue => new Color(0, 0, 1);
-	public static Color clear => new Color(0, 0, 0, 0);
-	public static Color Lerp(Color x, Color y, float t)
-	{ t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
 	public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
 	public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
 	public static bool operator !=(Color x, Color y) => !(x == y);
@@ -168,7 +160,6 @@ public struct Rect
 	public float yMax { get => y + height; set => height = value - y; }
 	public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
 	public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
-	public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
 	public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
 	public bool Contains(Vector3 p) => Contains((Vector2)p);
 }
@@ -185,7 +176,6 @@ public struct Bounds
 {
 	public Vector3 center, extents;
 	public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-	public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
 	public Vector3 min => center - extents;
 	public Vector3 max => center + extents;
 	public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
@@ -195,7 +185,6 @@ public static class Random
 {
 	static System.Random rng = new System.Random();
 	public static void InitState(int seed) { rng = new System.Random(seed); }
-	public static float value => (float)rng.NextDouble();
 	public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
 	public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 }

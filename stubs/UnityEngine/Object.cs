@@ -178,6 +178,4 @@ public sealed class Coroutine : YieldInstruction
 public class AsyncOperation : YieldInstruction
 {
 	internal bool done;
-	public bool isDone => done;
-	public float progress => done ? 1f : 0f;
 }

@@ -16,7 +16,6 @@ public static class Time
 	public static float time => Engine.inFixed ? fixedTime : scaled;
 	public static float deltaTime => Engine.inFixed ? fixedDeltaTime : dt;
 	public static float unscaledTime => unscaled;
-	public static int frameCount => Engine.frameCount;
 	internal static void Advance(float frame)
 	{
 		unscaled += frame;
@@ -66,9 +65,8 @@ public static class Screen
 {
 	public static int width { get; private set; } = 1024;
 	public static int height { get; private set; } = 640;
-	public static bool fullScreen;
 	public static int sleepTimeout = SleepTimeout.SystemSetting;
-	public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+	public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
 }
 public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
@@ -92,24 +90,12 @@ public static class Input
 }
 
 // Kept in the text file named by the setting UNITY_PREFS (default PlayerPrefs.txt), one
-// "key<TAB>type letter + value" a line with \ escapes, written on every set.
+// "key<TAB>type letter + value" a line, written on every set.
 public static class PlayerPrefs
 {
 	static Dictionary<string, string> data;
 	static string FileName { get { string f = Environment.GetEnvironmentVariable("UNITY_PREFS"); return string.IsNullOrEmpty(f) ? "PlayerPrefs.txt" : f; } }
 	internal static void Forget() { data = null; }
-	static string Esc(string s) => s.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r").Replace("\t", "\\t");
-	static string Unesc(string s)
-	{
-		var b = new StringBuilder();
-		for (int i = 0; i < s.Length; i++)
-		{
-			char c = s[i];
-			if (c == '\\' && i + 1 < s.Length) { c = s[++i]; b.Append(c == 'n' ? '\n' : c == 'r' ? '\r' : c == 't' ? '\t' : c); }
-			else b.Append(c);
-		}
-		return b.ToString();
-	}
 	static Dictionary<string, string> Data()
 	{
 		if (data != null) return data;
@@ -118,7 +104,7 @@ public static class PlayerPrefs
 			foreach (string line in File.ReadAllLines(FileName))
 			{
 				int tab = line.IndexOf('\t');
-				if (tab > 0) data[Unesc(line.Substring(0, tab))] = Unesc(line.Substring(tab + 1));
+				if (tab > 0) data[line.Substring(0, tab)] = line.Substring(tab + 1);
 			}
 		return data;
 	}
@@ -126,7 +112,7 @@ public static class PlayerPrefs
 	{
 		Data()[key] = value;
 		var sb = new StringBuilder();
-		foreach (var kv in data) sb.Append(Esc(kv.Key)).Append('\t').Append(Esc(kv.Value)).Append('\n');
+		foreach (var kv in data) sb.Append(kv.Key).Append('\t').Append(kv.Value).Append('\n');
 		File.WriteAllText(FileName, sb.ToString());
 	}
 	static string Get(string key, char type) => Data().TryGetValue(key, out string v) && v.Length > 0 && v[0] == type ? v.Substring(1) : null;
@@ -137,14 +123,12 @@ public static class PlayerPrefs
 	public static float GetFloat(string key, float def = 0f) => float.TryParse(Get(key, 'f'), NumberStyles.Float, CultureInfo.InvariantCulture, out float r) ? r : def;
 	public static string GetString(string key, string def = "") => Get(key, 's') ?? def;
 	public static bool HasKey(string key) => Data().ContainsKey(key);
-	public static void Save() { }
 }
 
 // Everything goes to standard output, one line a message.
 public static class Debug
 {
 	public static void Log(object message) { Console.Out.WriteLine(message == null ? "Null" : message.ToString()); }
-	public static void LogWarning(object message) { Log("Warning: " + message); }
 	public static void LogError(object message) { Log("Error: " + message); }
 	public static void LogException(Exception e)
 	{
@@ -185,13 +169,7 @@ public struct LayerMask
 	public static string LayerToName(int layer) => Engine.layers.TryGetValue(layer, out string n) ? n : "";
 }
 
-public enum KeyCode
-{
-	None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-	Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-	A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
-	UpArrow = 273, DownArrow, RightArrow, LeftArrow
-}
+public enum KeyCode { Escape = 27, P = 112 }
 
 [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 [AttributeUsage(AttributeTargets.Field)]

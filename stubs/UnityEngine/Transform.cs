@@ -12,9 +12,7 @@ public class Transform : Component, IEnumerable
 	internal readonly List<Transform> kids = new List<Transform>();
 
 	public Vector3 localPosition { get => lp; set => lp = value; }
-	public Quaternion localRotation { get => lr; set => lr = value; }
 	public Vector3 localScale { get => ls; set => ls = value; }
-	public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 	public Vector3 position
 	{
 		get => par == null ? lp : par.TransformPoint(lp);
@@ -25,11 +23,7 @@ public class Transform : Component, IEnumerable
 		get => par == null ? lr : par.rotation * lr;
 		set => lr = par == null ? value : Quaternion.Inverse(par.rotation) * value;
 	}
-	public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 	public Vector3 lossyScale => par == null ? ls : Vector3.Scale(par.lossyScale, ls);
-	public Vector3 forward => rotation * Vector3.forward;
-	public Vector3 right => rotation * Vector3.right;
-	public Vector3 up => rotation * Vector3.up;
 
 	public Vector3 TransformPoint(Vector3 p)
 	{
@@ -42,7 +36,6 @@ public class Transform : Component, IEnumerable
 		return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
 	}
 	static float Div(float a, float b) => b == 0f ? 0f : a / b;
-	public void Translate(Vector3 t) { position += rotation * t; }
 
 	public Transform parent { get => par; set => SetParent(value, true); }
 	public void SetParent(Transform p) { SetParent(p, true); }
@@ -66,16 +59,6 @@ public class Transform : Component, IEnumerable
 	public Transform root { get { Transform t = this; while (t.par != null) t = t.par; return t; } }
 	public int childCount => kids.Count;
 	public Transform GetChild(int index) => kids[index];
-	public Transform Find(string name)
-	{
-		Transform t = this;
-		foreach (string part in name.Split('/'))
-		{
-			t = t.kids.Find(k => k.go.name == part);
-			if (t == null) return null;
-		}
-		return t;
-	}
 	public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
 }
 

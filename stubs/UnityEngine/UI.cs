@@ -14,14 +14,12 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		internal List<Delegate> calls = new List<Delegate>();
-		internal void Remove(Delegate d) { int i = calls.LastIndexOf(d); if (i >= 0) calls.RemoveAt(i); }
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
 		public void Invoke() { foreach (Delegate d in calls.ToArray()) ((UnityAction)d)(); }
 	}
 
@@ -29,7 +27,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0) { foreach (Delegate d in calls.ToArray()) ((UnityAction<T0>)d)(arg0); }
 	}
 }
@@ -111,10 +108,7 @@ namespace UnityEngine.UI
 	}
 
 	[Serializable]
-	public struct SpriteState
-	{
-		public Sprite pressedSprite;
-	}
+	public struct SpriteState { }
 
 	public class Selectable : UIBehaviour
 	{
@@ -154,13 +148,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Scrollbar : Selectable
-	{
-		[Serializable] public class ScrollEvent : UnityEvent<float> { }
-		float m_Value;
-		public ScrollEvent onValueChanged = new ScrollEvent();
-		public float value { get => m_Value; set { value = Mathf.Clamp01(value); if (value != m_Value) { m_Value = value; onValueChanged.Invoke(value); } } }
-	}
+	public class Scrollbar : Selectable { }
 
 	public class ScrollRect : UIBehaviour
 	{
@@ -170,8 +158,5 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.SceneManagement
 {
-	public static class SceneManager
-	{
-		public static void LoadScene(int index) { Application.LoadLevel(index); }
-	}
+	public static class SceneManager { }
 }

@@ -294,7 +294,7 @@ public static class PhotonNetwork
             var list = new JsonArray(args.Select(Wire.Enc).ToArray());
             Send(new JsonObject { ["op"] = "rpc", ["view"] = view.viewID, ["method"] = method, ["target"] = target.ToString(), ["args"] = list });
         }
-        if (local) ExecuteRpc(view, method, args, player);
+        if (local) ExecuteRpc(view, method, args);
     }
 
     static void Send(JsonObject m)
@@ -372,10 +372,9 @@ public static class PhotonNetwork
                 break;
             case "rpc" when roomMsg:
                 var view = PhotonView.Find((int)m["view"]);
-                current.players.TryGetValue((int)m["sender"], out var sender);
                 var args = m["args"].AsArray().Select(Wire.Dec).ToArray();
                 if (view == null) Debug.Log("RPC " + m["method"] + " for unknown PhotonView " + m["view"]);
-                else ExecuteRpc(view, (string)m["method"], args, sender);
+                else ExecuteRpc(view, (string)m["method"], args);
                 break;
         }
     }
@@ -405,7 +404,7 @@ public static class PhotonNetwork
     }
 
     // Runs the [PunRPC] method on every component of the view's GameObject (active or not).
-    internal static void ExecuteRpc(PhotonView view, string method, object[] args, PhotonPlayer sender)
+    internal static void ExecuteRpc(PhotonView view, string method, object[] args)
     {
         bool found = false;
         foreach (var mb in view.GetComponents<MonoBehaviour>())
@@ -415,12 +414,8 @@ public static class PhotonNetwork
                 var mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                           .FirstOrDefault(x => x.Name == method && x.IsDefined(typeof(PunRPC), true) && Fits(x.GetParameters(), args));
                 if (mi == null) continue;
-                var ps = mi.GetParameters();
-                var call = new object[ps.Length];
-                args.CopyTo(call, 0);
-                if (ps.Length > args.Length) call[args.Length] = new PhotonMessageInfo { sender = sender, photonView = view };
                 found = true;
-                Invoke(mi, mb, call);
+                Invoke(mi, mb, args);
                 break;
             }
         }
@@ -429,9 +424,8 @@ public static class PhotonNetwork
 
     static bool Fits(ParameterInfo[] ps, object[] args)
     {
-        int n = ps.Length > 0 && ps[ps.Length - 1].ParameterType == typeof(PhotonMessageInfo) ? ps.Length - 1 : ps.Length;
-        if (n != args.Length) return false;
-        for (int i = 0; i < n; i++)
+        if (ps.Length != args.Length) return false;
+        for (int i = 0; i < ps.Length; i++)
             if (args[i] != null && !ps[i].ParameterType.IsInstanceOfType(args[i])) return false;
         return true;
     }

@@ -94,11 +94,7 @@ public class PhotonStream
     public bool isWriting { get; internal set; }
 }
 
-public struct PhotonMessageInfo
-{
-    public PhotonPlayer sender;
-    public PhotonView photonView;
-}
+public struct PhotonMessageInfo { }
 
 public class PhotonView : MonoBehaviour
 {

@@ -148,13 +148,11 @@ public class RelayServer
                     else room.props[key] = (JsonArray)kv.DeepClone();
                 }
                 Log("room " + room.name + " properties set by player " + c.id + ": " + m["props"].ToJsonString());
-                m["sender"] = c.id;
                 foreach (var p in room.players) Send(p, m);
                 break;
             case "rpc":
                 if (room == null) break;
                 string target = (string)m["target"];
-                m["sender"] = c.id;
                 string msg = m.ToJsonString();
                 bool buffered = target.EndsWith("Buffered");
                 Log("rpc " + m["method"] + " from player " + c.id + " in " + room.name + " to " + target);

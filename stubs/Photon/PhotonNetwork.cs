@@ -18,7 +18,7 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 public enum PeerState { PeerCreated, Connecting, Connected, JoinedLobby, Joining, Joined, Leaving, Disconnected }
 public enum DisconnectCause { ExceptionOnConnect, Exception }
 public enum CloudRegionCode { none }
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered }
+public enum PhotonTargets { All, Others, OthersBuffered }
 
 public class NetworkingPeer
 {
@@ -288,7 +288,7 @@ public static class PhotonNetwork
     {
         PhotonHandler.Ensure();
         args = args ?? new object[0];
-        bool local = target == PhotonTargets.All || target == PhotonTargets.AllBuffered || (target == PhotonTargets.MasterClient && isMasterClient);
+        bool local = target == PhotonTargets.All;
         if (online)
         {
             var list = new JsonArray(args.Select(Wire.Enc).ToArray());

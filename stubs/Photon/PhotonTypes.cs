@@ -16,7 +16,6 @@ public class PhotonPlayer
 
     public PhotonPlayer(int id, string name) { ID = id; this.name = name; }
 
-    public bool isMasterClient => PhotonNetwork.masterClient == this;
     public override string ToString() => "#" + ID.ToString("00") + " '" + name + "'";
 }
 

@@ -157,9 +157,8 @@ public class RelayServer
                 bool buffered = target.EndsWith("Buffered");
                 Log("rpc " + m["method"] + " from player " + c.id + " in " + room.name + " to " + target);
                 if (buffered) room.buffer.Add((c.id, msg));
-                int master = room.players.Min(p => p.id);
                 foreach (var p in room.players)
-                    if (p != c && (target != "MasterClient" || p.id == master)) Send(p, msg);
+                    if (p != c) Send(p, msg);
                 break;
             case "removeRpcs":
                 if (room == null) break;

@@ -213,6 +213,7 @@ public static class PhotonNetwork
         return true;
     }
 
+    // Online the relay names the room (the game passes no name).
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         PhotonHandler.Ensure();
@@ -222,7 +223,7 @@ public static class PhotonNetwork
         state = PeerState.Joining;
         Send(new JsonObject
         {
-            ["op"] = "create", ["name"] = roomName ?? string.Empty, ["max"] = roomOptions.maxPlayers,
+            ["op"] = "create", ["max"] = roomOptions.maxPlayers,
             ["open"] = roomOptions.isOpen, ["visible"] = roomOptions.isVisible
         });
         return true;
@@ -332,9 +333,8 @@ public static class PhotonNetwork
                 Dispatch("OnJoinedLobby");
                 break;
             case "randomFailed":
-            case "createFailed":
                 if (state == PeerState.Joining) state = PeerState.JoinedLobby;
-                Dispatch((string)m["op"] == "randomFailed" ? "OnPhotonRandomJoinFailed" : "OnPhotonCreateRoomFailed", new object[] { (int)m["code"], (string)m["msg"] });
+                Dispatch("OnPhotonRandomJoinFailed", new object[] { (int)m["code"], (string)m["msg"] });
                 break;
             case "joined":
                 player.ID = (int)m["id"];

@@ -117,14 +117,7 @@ public class RelayServer
                 else Join(c, room, false);
                 break;
             case "create":
-                string name = (string)m["name"];
-                if (string.IsNullOrEmpty(name)) do name = "room-" + nextRoom++; while (rooms.ContainsKey(name));
-                if (rooms.ContainsKey(name))
-                {
-                    Log("player " + c.id + " could not create " + name + ": exists");
-                    Send(c, new JsonObject { ["op"] = "createFailed", ["code"] = 32766, ["msg"] = "A game with that name exists" });
-                    break;
-                }
+                string name = "room-" + nextRoom++;
                 room = new Room { name = name, max = (int)m["max"], open = (bool)m["open"], visible = (bool)m["visible"] };
                 rooms[name] = room;
                 Log("room " + name + " created by player " + c.id + " (max " + room.max + ")");

@@ -16,7 +16,7 @@ using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public enum PeerState { PeerCreated, Connecting, Connected, JoinedLobby, Joining, Joined, Leaving, Disconnected }
-public enum DisconnectCause { ExceptionOnConnect, Exception }
+public enum DisconnectCause { ExceptionOnConnect }
 public enum CloudRegionCode { none }
 public enum PhotonTargets { All, Others, OthersBuffered }
 
@@ -149,7 +149,7 @@ public static class PhotonNetwork
         Post(g, () =>
         {
             Drop();
-            Dispatch("OnConnectionFail", DisconnectCause.Exception);
+            Dispatch("OnConnectionFail");
             Dispatch("OnDisconnectedFromPhoton");
         });
     }

@@ -22,8 +22,7 @@ namespace MG.Events
 
 namespace MG
 {
-    // The one T: the first that woke, else one found in the scene, else a new one on its own
-    // object kept across scene loads.
+    // The one T: the first that woke, else one found in the scene (null while there is none).
     public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         static T instance;
@@ -33,12 +32,6 @@ namespace MG
             get
             {
                 if (instance == null) instance = FindObjectOfType<T>();
-                if (instance == null)
-                {
-                    var go = new GameObject(typeof(T).Name);
-                    DontDestroyOnLoad(go);
-                    instance = go.AddComponent<T>();
-                }
                 return instance;
             }
         }

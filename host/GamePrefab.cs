@@ -32,9 +32,7 @@ public static class GamePrefab
 	{
 		return Engine.BuildPrefab(() => {
 			Button b = Build.Btn("Message", null, string.Empty, null, 0, 0, 200, 40);
-			ButtonCall call = b.gameObject.AddComponent<ButtonCall>();
-			call.target = b.gameObject.AddComponent<MessageButton>();
-			call.method = "OnClick";
+			b.onClick.AddListener(b.gameObject.AddComponent<MessageButton>().OnClick);
 			return b.gameObject;
 		});
 	}

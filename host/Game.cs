@@ -254,12 +254,6 @@ public static class Game
 				if (kind == 0 && c is IPointerDownHandler) { ((IPointerDownHandler)c).OnPointerDown(ped); handled = true; }
 				else if (kind == 1 && c is IPointerUpHandler) { ((IPointerUpHandler)c).OnPointerUp(ped); handled = true; }
 				else if (kind == 2 && c is IDragHandler) { ((IDragHandler)c).OnDrag(ped); handled = true; }
-				else if (c is EventTrigger)
-				{
-					EventTriggerType type = kind == 0 ? EventTriggerType.PointerDown : kind == 1 ? EventTriggerType.PointerUp : EventTriggerType.Drag;
-					foreach (EventTrigger.Entry e in ((EventTrigger)c).triggers)
-						if (e.eventID == type) { e.callback.Invoke(ped); handled = true; }
-				}
 			}
 			if (handled) return;
 		}

@@ -66,7 +66,7 @@ public static class Game
 		{
 			switch (cmd)
 			{
-				case "click": Click(Unquote(rest)); break;
+				case "click": Click(rest); break;
 				case "type": TypeText(rest); break;
 				case "slide": Slide(rest); break;
 				case "drag": Drag(rest); break;
@@ -109,18 +109,13 @@ public static class Game
 		return float.Parse(s.Trim(), inv);
 	}
 
-	static string Unquote(string s)
-	{
-		return s.Length > 1 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring(1, s.Length - 2) : s;
-	}
-
-	/// <summary>Splits "NAME a b" into the name and the last `count` words; the name may be quoted.</summary>
+	/// <summary>Splits "NAME a b" into the name and the last `count` words.</summary>
 	static string[] Tail(string rest, int count)
 	{
 		string[] w = rest.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length <= count) throw new System.ArgumentException("expected a name and " + count + " number(s)");
 		string[] r = new string[count + 1];
-		r[0] = Unquote(string.Join(" ", w, 0, w.Length - count));
+		r[0] = string.Join(" ", w, 0, w.Length - count);
 		for (int i = 0; i < count; i++) r[i + 1] = w[w.Length - count + i];
 		return r;
 	}
@@ -140,19 +135,13 @@ public static class Game
 		for (int i = 0; i < t.childCount; i++) Visible(t.GetChild(i), list);
 	}
 
-	/// <summary>Visible objects called NAME (or ending in the path "Parent/Child"), topmost last.</summary>
+	/// <summary>Visible objects called NAME, topmost last.</summary>
 	static List<GameObject> Named(string name)
 	{
 		List<GameObject> all = new List<GameObject>(), hits = new List<GameObject>();
 		if (Scenes.canvas) Visible(Scenes.canvas, all);
-		string[] parts = name.Split('/');
 		foreach (GameObject go in all)
-		{
-			Transform t = go.transform;
-			int i = parts.Length - 1;
-			for (; i >= 0 && t != null && string.Equals(t.name, parts[i].Trim(), System.StringComparison.OrdinalIgnoreCase); i--) t = t.parent;
-			if (i < 0) hits.Add(go);
-		}
+			if (string.Equals(go.name, name, System.StringComparison.OrdinalIgnoreCase)) hits.Add(go);
 		return hits;
 	}
 
@@ -204,19 +193,9 @@ public static class Game
 
 	static void TypeText(string rest)
 	{
-		string name, text;
-		if (rest.StartsWith("\"") && rest.IndexOf('"', 1) > 0)
-		{
-			int q = rest.IndexOf('"', 1);
-			name = rest.Substring(1, q - 1);
-			text = rest.Substring(q + 1).Trim();
-		}
-		else
-		{
-			int sp = rest.IndexOf(' ');
-			name = sp < 0 ? rest : rest.Substring(0, sp);
-			text = sp < 0 ? string.Empty : rest.Substring(sp + 1);
-		}
+		int sp = rest.IndexOf(' ');
+		string name = sp < 0 ? rest : rest.Substring(0, sp);
+		string text = sp < 0 ? string.Empty : rest.Substring(sp + 1);
 		Find<InputField>(name).text = text;
 	}
 

@@ -1,6 +1,6 @@
 /*
  * Host: does the engine's part. Builds the asset prefabs an editor project would hold: the pool
- * table that MultiplayerManager.Game instantiates (layout as in the notes: table, six cushions
+ * table that MultiplayerManager.Game instantiates (table, six cushions
  * with gaps at the pockets, six pocket triggers that are also the AI's targets, a racked set of
  * 16 balls, the cue, the ghost ball, two cameras, FOGGame), the glow and the chat message button.
  */
@@ -140,7 +140,6 @@ public static class GamePrefab
 		b.AddComponent<MeshRenderer>().material = Build.Mat("Ball " + id, colours[id == 0 ? 0 : (id - 1) % 8 + 1]);
 		b.AddComponent<SphereCollider>().radius = R;
 		Rigidbody rb = b.AddComponent<Rigidbody>();
-		rb.mass = 1;
 		rb.drag = 1f;
 		rb.angularDrag = 1f;
 		b.AddComponent<BallController>().id = id;

@@ -9,18 +9,15 @@ using UnityEngine.UI;
 
 public class ProfileMessenger : MonoBehaviour {
 
-	public Text myMessage;
-	public Text opponentMessage;
-
 	public void ShowAndSendMessage (string message) {
-		Show(ref myMessage, Side(true), message);
+		Show(Side(true), message);
 		ServerController server = ServerController.serverController;
 		if (server && server.serverMessenger)
 			server.serverMessenger.SendChat(message);
 	}
 
 	public void ShowOpponentMessage (string message) {
-		Show(ref opponentMessage, Side(false), message);
+		Show(Side(false), message);
 		MainMenuInterfaceManager menu = FindObjectOfType<MainMenuInterfaceManager>();
 		if (menu)
 			menu.PlaySound(MainMenuInterfaceManager.SFX.Chat);
@@ -30,12 +27,9 @@ public class ProfileMessenger : MonoBehaviour {
 		return mine != MultiplayerManager.instance.isRed ? "My Message" : "Opponent Message";
 	}
 
-	static void Show (ref Text text, string name, string message) {
-		if (!text) {
-			GameObject found = GameObject.Find(name);
-			if (found)
-				text = found.GetComponent<Text>();
-		}
+	static void Show (string name, string message) {
+		GameObject found = GameObject.Find(name);
+		Text text = found ? found.GetComponent<Text>() : null;
 		if (text)
 			text.text = message;
 		Debug.Log(name + ": " + message);

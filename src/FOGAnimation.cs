@@ -128,6 +128,20 @@ public class FOGAnimation : MonoBehaviour
 			case AnimationTransform.Translate:
 				containerRT.anchoredPosition = CurrentTransform;
 				break;
+			case AnimationTransform.Alpha:
+				if( tempGraphic )
+				{
+					Color tempColor = tempGraphic.color;
+					tempColor.a = CurrentTransform.x;
+					tempGraphic.color = tempColor;
+				}
+				break;
+			case AnimationTransform.Colour:
+				if( tempGraphic )
+				{
+					tempGraphic.color = new Color( CurrentTransform.x, CurrentTransform.y, CurrentTransform.z, tempGraphic.color.a );
+				}
+				break;
 			}
 			if( ( Time.time - animationStart ) > animationTime )
 			{

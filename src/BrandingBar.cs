@@ -151,7 +151,7 @@ public class BrandingBar : MonoBehaviour
 		} 
 		else if(resizeScreen)
 		{
-			Screen.SetResolution(Screen.width, Screen.height + (int)gradientBarRatio, false);
+			Screen.SetResolution(Screen.width, Screen.height + (int)gradientBarHeight, false);
 		}	
 		
 		isCreated = true;
@@ -263,22 +263,22 @@ public class BrandingBar : MonoBehaviour
 		miniLogo = (Texture)Resources.Load("miniLogo_Sprite");
 		
 		gradiantTex = new Texture2D(10,1);
-		gradiantTex.SetPixel(1,1,new Color(152,00,00));
-		gradiantTex.SetPixel(2,1,new Color(255,153,00));
-		gradiantTex.SetPixel(3,1,new Color(255,204,00));
-		gradiantTex.SetPixel(4,1,new Color(153,204,00));
-		gradiantTex.SetPixel(5,1,new Color(000,153,255));
-		gradiantTex.SetPixel(6,1,new Color(000,000,204));
-		gradiantTex.SetPixel(7,1,new Color(102,000,153));
-		gradiantTex.SetPixel(8,1,new Color(152,000,000));
-		gradiantTex.SetPixel(9,1,new Color(152,000,000));
-		gradiantTex.SetPixel(10,1,new Color(152,000,000));
+		gradiantTex.SetPixel(1,1,new Color(152/255f,00,00));
+		gradiantTex.SetPixel(2,1,new Color(255/255f,153/255f,00));
+		gradiantTex.SetPixel(3,1,new Color(255/255f,204/255f,00));
+		gradiantTex.SetPixel(4,1,new Color(153/255f,204/255f,00));
+		gradiantTex.SetPixel(5,1,new Color(000,153/255f,255/255f));
+		gradiantTex.SetPixel(6,1,new Color(000,000,204/255f));
+		gradiantTex.SetPixel(7,1,new Color(102/255f,000,153/255f));
+		gradiantTex.SetPixel(8,1,new Color(152/255f,000,000));
+		gradiantTex.SetPixel(9,1,new Color(152/255f,000,000));
+		gradiantTex.SetPixel(10,1,new Color(152/255f,000,000));
 		gradiantTex.filterMode = FilterMode.Bilinear;
 		gradiantTex.wrapMode = TextureWrapMode.Repeat;
 		gradiantTex.Apply();
 		
 		blankTex = new Texture2D(1,1);
-		blankTex.SetPixel(1,1,new Color(152,000,000));
+		blankTex.SetPixel(1,1,new Color(152/255f,000,000));
 		blankTex.wrapMode = TextureWrapMode.Repeat;
 		blankTex.Apply();
 		

@@ -30,12 +30,18 @@ public class MGAdButton : MonoBehaviour
         StartCoroutine(Global.LoadInterstitial(1));
         if (Global.myInstance != null)
         {
-            AdvertTexture.sprite = Sprite.Create((Global.getAdInfo() != null ? Global.getAdInfo().Image : Global.myInstance.defaultAd),
-                new Rect(0, 0, Global.myInstance.defaultAd.width, Global.myInstance.defaultAd.height),
+            Texture2D adImage = Global.getAdInfo() != null ? Global.getAdInfo().Image : Global.myInstance.defaultAd;
+            AdvertTexture.sprite = Sprite.Create(adImage,
+                new Rect(0, 0, adImage.width, adImage.height),
                 new Vector2(0, 0),
                 0.25f);
             adURL = (Global.getAdInfo() != null ? Global.getAdInfo().ClickURL : string.Empty);
         }
+    }
+
+    void OnDisable()
+    {
+        MoreGamers.OnBannerReceived -= OnBannerReceivedHandler;
     }
 
     private void OnBannerReceivedHandler(object sender, EventBannerArgs args)
@@ -55,7 +61,7 @@ public class MGAdButton : MonoBehaviour
                                 new Rect(0, 0, newImage.width, newImage.height),
                                 new Vector2(0, 0),
                                 0.25f);
-            if (!imageChanged)
+            if (imageChanged)
             {
                 print("Has not been shown before");
                 Analytics.gua.sendEventHit((Global.myInstance.Game != string.Empty ? "(" + Global.myInstance.Game + ") " : string.Empty) + "InternalAds", "AdShown", adURL, Global.level < 1 ? ((Application.loadedLevel + Global.level)) : Global.level);

@@ -250,7 +250,7 @@ public class MultiplayerManager : MonoBehaviour
         opponentPlayerDataReceived = false;
         roomOwner = false;
         opponentAccepted = false;
-        JoinRandomRoom();
+        AutoLobby = true;
     }
 
     public void JoinRandomRoom()
@@ -890,7 +890,7 @@ public class MultiplayerManager : MonoBehaviour
 
     public IEnumerator Connect()
     {
-        while (!Global.myInstance)
+        while (!Global.myInstance || (PhotonNetwork.connectionStateDetailed != PeerState.PeerCreated && PhotonNetwork.connectionStateDetailed != PeerState.Disconnected))
         {
             yield return null;
         }

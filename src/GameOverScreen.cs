@@ -202,12 +202,14 @@ public class GameOverScreen : MonoBehaviour
 
     /// <summary>
     /// Returns the rematch state to nothing accepted: the button is visible, the message is
-    /// cleared, both accept flags are false and the waiting timer restarts.
+    /// cleared, both accept flags and the opponent-left flag are false and both timers restart.
     /// </summary>
     void Reset()
     {
         acceptButton.gameObject.SetActive(true);
         insideRoom = false;
+        opponentLeft = false;
+        opponentLeftTimer = 0f;
         waitingTimer = Time.time;
         challengeAcceptedText.text = string.Empty;
         multiplayerManager.clientAccepted = false;

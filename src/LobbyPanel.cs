@@ -76,6 +76,7 @@ public class LobbyPanel : MonoBehaviour {
             if (opponentLeftTimer >= PLAYER_LEFT_TIMEOUT)
             {
                 opponentLeft = false;
+                opponentLeftTimer = 0;
                 multiplayerManager.opponentPlayerDataReceived = false;
 
                 waitingRoom.SetActive(true);

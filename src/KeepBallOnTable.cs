@@ -9,6 +9,7 @@ public class KeepBallOnTable : MonoBehaviour {
 	}
 
 	void Update () {
+        if (!InGameScreen.cueController) return;
         foreach (BallController ball in InGameScreen.cueController.ballControllers)
         {
             if (ball.ballIsOut) continue;

@@ -38,8 +38,9 @@ public class MainMenuPanel : MonoBehaviour
                 AutoLobby.active = true;
             }
         }
-        catch
+        catch (System.Exception e)
         {
+            Debug.LogException(e);
         }
 
         entranceFee = GetComponentInChildren<EntranceFee>();
@@ -56,6 +57,7 @@ public class MainMenuPanel : MonoBehaviour
     }
     void Update()
     {
+        if (!multiplayerManager) return;
         if (!PhotonNetwork.insideLobby && multiplayerManager.useNetwork)
         {
             if (multiplayerManager.useNetwork

@@ -37,7 +37,7 @@ public class CameraAspect : MonoBehaviour
             // For example, an aspect of 1.4 gives (1.4 − 1.333) / (1.5 − 1.333) ≈ 0.4 of the way
             // from the 4:3 pair to the 3:2 pair. Lerp clamps its factor, so screens wider than
             // 16:9 keep the 16:9 values.
-            if ((4f / 3f) <= aspectRatio && aspectRatio < 3f / 2f)
+            if (aspectRatio < 3f / 2f)
             {
                 lerpVal = (aspectRatio - (4f / 3f)) / ((3f / 2f) - (4f / 3f));
                 currSizeAndZ = Vector2.Lerp(_4x3SizeAndZ, _3x2SizeAndZ, lerpVal);

@@ -97,7 +97,7 @@ public class FOGGame : MonoBehaviour
             Destroy(this);
         else
             me = this;
-        SkinTable(PhotonNetwork.room != null && PhotonNetwork.room.customProperties != null && PhotonNetwork.room.customProperties.ContainsKey(FOGGame.PROPERTIES_TABLE_COLOUR) ? (int)PhotonNetwork.room.customProperties[FOGGame.PROPERTIES_TABLE_COLOUR] : (int)UnityEngine.Random.Range(0, MultiplayerManager.instance.tableSkins - 1));
+        SkinTable(PhotonNetwork.room != null && PhotonNetwork.room.customProperties != null && PhotonNetwork.room.customProperties.ContainsKey(FOGGame.PROPERTIES_TABLE_COLOUR) ? (int)PhotonNetwork.room.customProperties[FOGGame.PROPERTIES_TABLE_COLOUR] : (int)UnityEngine.Random.Range(0, MultiplayerManager.instance.tableSkins));
         try
         {
             Debug.Log(PhotonNetwork.room.customProperties.ToStringFull());

@@ -54,7 +54,7 @@ public class MessengerWall : MonoBehaviour {
 
         print(rows + " rows max");
 
-        bool needToScroll = messages.Length / 2 > rows;
+        bool needToScroll = (messages.Length + 1) / 2 > rows;
 
         for (int i = 0; i < messages.Length; i++)
         {

@@ -185,7 +185,10 @@ public class JobTests
 	public void Job15_AdButtonOpensItsAddressAndReportsTheClick(string device, string store)
 	{
 		H.Boot(device: device);
-		H.Do("wait 1", "click MG Ad");
+		H.Do("wait 1", "click Stats", "wait 1", "click Back", "wait 1");
+		UnityEngine.UI.Image ad = GameObject.Find("MG Ad").GetComponent<UnityEngine.UI.Image>();
+		Assert.Equal(ad.sprite.texture.width, ad.sprite.rect.width);
+		H.Do("click MG Ad");
 		Assert.Contains("OpenURL: https://moregames.example/" + store + "/pool", H.Log);
 		Assert.Contains("Analytics: (Pool) InternalAds | AdClicked | https://moregames.example/" + store + "/pool", H.Log);
 	}
@@ -207,9 +210,10 @@ public class JobTests
 	}
 
 	[Theory]
-	[InlineData("800x600", "4x3: Layout 4:3", 17f, 61)]  // and a screenshot after 60 s
-	[InlineData("960x640", "3x2: Layout 3:2", 15f, 1)]
-	[InlineData("1280x720", "16x9: Layout 16:9", 13f, 1)]
+	// The branding bar makes the window 50 px taller: 800x550 becomes 800x600.
+	[InlineData("800x550", "4x3: Layout 4:3", 17f, 61)]  // and a screenshot after 60 s
+	[InlineData("960x590", "3x2: Layout 3:2", 15f, 1)]
+	[InlineData("1280x670", "16x9: Layout 16:9", 13f, 1)]
 	public void Job18_LayoutAndCameraFitTheScreen(string screen, string layout, float size, int wait)
 	{
 		H.Boot(screen: screen);

@@ -42,6 +42,8 @@ public class RuleTests
 		Assert.Contains("Red Level: 2", s);   // mine, up from 1
 		Assert.Contains("Blue Level: 2", s);  // the AI's, unchanged
 		Assert.Contains("LevelUp", s.Substring(s.IndexOf("-- sounds")));
+		Color level = H.Find<GameOverScreen>().redWin.levelText.color;
+		Assert.True(level.g > 0.2f && level.b < 0.3f);  // on its way from dark red to gold
 	}
 
 	[Theory]
@@ -125,6 +127,19 @@ public class RuleTests
 		finally { relay.Stop(); }
 	}
 
+	[Fact]
+	public void LeaveAndJoinRandomLooksForANewMatch()
+	{
+		H.Online((relay, port) =>
+		{
+			H.Do("wait 0.2", "click Quick Match");
+			Assert.True(H.Until(() => H.MM.inRoom));
+			H.MM.LeaveAndJoinRandom();
+			Assert.True(H.Until(() => !H.MM.inRoom));
+			Assert.True(H.Until(() => H.MM.inRoom));
+		});
+	}
+
 	// ---- play: turns, fouls, the last ball, touch and spin ----
 
 	[Fact]
@@ -185,7 +200,7 @@ public class RuleTests
 	{
 		H.AIMatch(platform: "Android");
 		Transform dot = GameObject.Find("Spin Dot").transform;
-		H.Do("mouse 736 320", "drag Spin 30 0");
+		H.Do("mouse 736 345", "drag Spin 30 0");
 		Assert.True(dot.localPosition.x > 0);
 		H.Do("slide Force 0.6");
 		Assert.Contains("Shot: aim (1.0, 0.0, 0.0) power 0.6 spin 0.6666", H.Log);
@@ -210,7 +225,7 @@ public class RuleTests
 		H.Do("click Practice", "wait 1");
 		Assert.Equal("3D Camera", InGameScreen.cueController.currentCamera.name);
 		H.Shoot(new Vector3(10, 0, 0), 2f);
-		Assert.Contains("Shot: aim (1.0, 0.0, 0.0)", H.Log);
+		Assert.Matches(@"Shot: aim \(1\.0, 0\.0, -?0\.0\)", H.Log);
 	}
 
 	// ---- practice and the in-game menu ----

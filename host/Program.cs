@@ -3,7 +3,7 @@
  * project's scenes, runs a few frames (the preload scene opens the main menu by itself), then
  * reads typed commands from standard input, one frame after each, until the input ends or the
  * game quits. UNITY_PREFS, UNITY_PLATFORM, UNITY_REACHABILITY and PHOTON_SERVER are read by the
- * stand-ins; UNITY_SCREEN ("WxH") sets the screen size.
+ * stand-ins; UNITY_SCREEN ("WxH") sets the window size at start.
  */
 using System;
 using UnityEngine;

@@ -185,7 +185,7 @@ public class JobTests
 	public void Job15_AdButtonOpensItsAddressAndReportsTheClick(string device, string store)
 	{
 		H.Boot(device: device);
-		H.Do("wait 1", "click Stats", "wait 1", "click Back", "wait 1");
+		H.Do("wait 1");
 		UnityEngine.UI.Image ad = GameObject.Find("MG Ad").GetComponent<UnityEngine.UI.Image>();
 		Assert.Equal(ad.sprite.texture.width, ad.sprite.rect.width);
 		H.Do("click MG Ad");

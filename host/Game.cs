@@ -24,7 +24,7 @@ public static class Game
 		if (PhotonNetwork.connected) PhotonNetwork.Disconnect();
 		Engine.Reset();
 		// Statics that outlive a reset of the engine in one process.
-		LoadingScreen.flag = false;
+		LoadingScreen.loadStarted = false;
 		GameOverScreen.levelUp = false;
 		typeof(BrandingBar).GetField("isCreated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Engine.frameTime = 1f / 60f;

@@ -57,15 +57,15 @@ public class FOGCueForce : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 		InGameScreen.cueController.cueDisplacement = InGameScreen.cueController.cueMaxDisplacement * cueForceValue;
 	}
 
-	public void Resset() {
-		StartCoroutine(WaitAndRessetValue());
+	public void ResetSlider() {
+		StartCoroutine(WaitAndResetValue());
 	}
 
 	/// <summary>
 	/// The reset waits to the end of the frame, so the slider's value change from the release is
 	/// not overwritten in the same frame.
 	/// </summary>
-	IEnumerator WaitAndRessetValue()
+	IEnumerator WaitAndResetValue()
 	{
 		yield return new WaitForEndOfFrame();
 		slider.value = startValue;
@@ -84,7 +84,7 @@ public class FOGCueForce : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 			MultiplayerManager.instance.canRotateCue = true;
 
 
-		Resset();
+		ResetSlider();
 	}
 
 	public void OnPointerEnter(PointerEventData ped) 

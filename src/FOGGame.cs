@@ -210,8 +210,8 @@ public class FOGGame : MonoBehaviour
     }
 
 	public bool PracticeCheck(){
-		int out_bals = 0;
-        bool b= false;
+		int ballsLeft = 0;
+        bool finished = false;
         try
         {
             // The counter goes up for balls that are not out. With one or none left, practice
@@ -219,21 +219,21 @@ public class FOGGame : MonoBehaviour
             foreach (BallController bc in FindObjectsOfType<BallController>())
             {
                 if (!bc.ballIsOut)
-                    out_bals++;
+                    ballsLeft++;
             }
-            if (out_bals <= 1)
-                b = true;
+            if (ballsLeft <= 1)
+                finished = true;
             else
-                b = false;
+                finished = false;
         } catch {
             Debug.Log("No balls found!");
-            b = true;
+            finished = true;
         }
         // The finish handler is called only when connected and not in Photon offline mode, but the
         // result is returned either way.
-        if (b && PhotonNetwork.connected && !PhotonNetwork.offlineMode)
+        if (finished && PhotonNetwork.connected && !PhotonNetwork.offlineMode)
             inGameUI.OnPracticeFinished();
-		return b;
+		return finished;
 	}
 
     void OnDestroy()

@@ -52,8 +52,8 @@ public class GameOverScreen : MonoBehaviour
     /// Starting box positions are taken in Awake and restored in OnDisable, so the slide-in replays
     /// each time the screen opens.
     /// </summary>
-    protected Vector2 blue0;
-    protected Vector2 red0;
+    protected Vector2 blueBoxStart;
+    protected Vector2 redBoxStart;
 
     /// <summary>
     /// Static, so the flag outlives this instance; it is cleared in OnEnable before AwardXP may set
@@ -62,8 +62,8 @@ public class GameOverScreen : MonoBehaviour
     public static bool levelUp = false;
     void Awake()
     {
-        blue0 = blueBox.anchoredPosition;
-        red0 = redBox.anchoredPosition;
+        blueBoxStart = blueBox.anchoredPosition;
+        redBoxStart = redBox.anchoredPosition;
     }
 
     public GameObject Timer;
@@ -217,8 +217,8 @@ public class GameOverScreen : MonoBehaviour
     }
     void OnDisable()
     {
-        blueBox.anchoredPosition = blue0;
-        redBox.anchoredPosition = red0;
+        blueBox.anchoredPosition = blueBoxStart;
+        redBox.anchoredPosition = redBoxStart;
     }
     void Update()
     {

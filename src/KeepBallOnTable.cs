@@ -13,14 +13,14 @@ public class KeepBallOnTable : MonoBehaviour {
         foreach (BallController ball in InGameScreen.cueController.ballControllers)
         {
             if (ball.ballIsOut) continue;
-            Bounds bou = ball.gameObject.GetComponent<Renderer>().bounds;
-            Vector3 min1 = bou.min;
-            Vector3 max1 = new Vector3(bou.max.x, bou.min.y, bou.max.z);
+            Bounds ballBounds = ball.gameObject.GetComponent<Renderer>().bounds;
+            Vector3 ballMin = ballBounds.min;
+            Vector3 ballMax = new Vector3(ballBounds.max.x, ballBounds.min.y, ballBounds.max.z);
 
-            bool x_min_inside_table = (min1.x >= Table.min.x) && (min1.z >= Table.min.z);
-            bool x_max_inside_table = (max1.x <= Table.max.x) && (max1.z <= Table.max.z);
+            bool minInsideTable = (ballMin.x >= Table.min.x) && (ballMin.z >= Table.min.z);
+            bool maxInsideTable = (ballMax.x <= Table.max.x) && (ballMax.z <= Table.max.z);
 
-            if (!x_min_inside_table || !x_max_inside_table)
+            if (!minInsideTable || !maxInsideTable)
             {
                 Debug.Log("Ball " + ball.id + " is not on the table!");
                 ball.gameObject.transform.position = ball.initialPosition;

@@ -9,7 +9,7 @@ public class LoadingScreen : MonoBehaviour
     public Text textmesh;
     public GameObject loadingTexture;
     private float timer;
-    public static bool flag = false;
+    public static bool loadStarted = false;
 
     // Use this for initialization
     void Start()
@@ -29,10 +29,10 @@ public class LoadingScreen : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (!flag)
+        if (!loadStarted)
         {
             Debug.Log("Flag has not been set");
-            flag = true;
+            loadStarted = true;
             Debug.Log("Flag has been set");
             StartCoroutine(Load());
         }

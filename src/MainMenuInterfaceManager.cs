@@ -175,7 +175,7 @@ public class MainMenuInterfaceManager : MonoBehaviour {
         }
     }
 
-    void SwitchToNewScreenUpdate2(RectTransform screenFrom, RectTransform screenTo)
+    void SwitchBetweenScreensUpdate(RectTransform screenFrom, RectTransform screenTo)
     {
         if (Vector2.Distance(screenTo.anchoredPosition, subMenuTargetPosition) > 0.05f)
         {

@@ -16,6 +16,6 @@ public class MessageButton : MonoBehaviour {
     public void OnClick()
     {
         FindObjectOfType<MainMenuInterfaceManager>().PlaySound(MainMenuInterfaceManager.SFX.Click);
-        SendMessageUpwards("Blah", GetComponentInChildren<Text>().text);
+        SendMessageUpwards("SendChosenMessage", GetComponentInChildren<Text>().text);
     }
 }

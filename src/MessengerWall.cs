@@ -24,7 +24,7 @@ public class MessengerWall : MonoBehaviour {
 
     public GameObject triggerButton;
 
-    void TriggerTrigger()
+    void ToggleTriggerButton()
     {
         Button butt = triggerButton.GetComponent<Button>();
         Image img = triggerButton.GetComponent<Image>();
@@ -97,7 +97,7 @@ public class MessengerWall : MonoBehaviour {
         }
     }
 
-    public void Blah(string msg)
+    public void SendChosenMessage(string msg)
     {
         print(msg);
         try
@@ -124,6 +124,6 @@ public class MessengerWall : MonoBehaviour {
 
     void OnFOGAnimationClose()
     {
-        TriggerTrigger();
+        ToggleTriggerButton();
     }
 }

@@ -200,7 +200,7 @@ public class MultiplayerManager : MonoBehaviour
     {
         Debug.Log("Received opponent stats");
         opponentData = SpectatorData;
-        caluculateOpponentInfo();
+        calculateOpponentInfo();
         opponentPlayerDataReceived = true;
 
         MainMenuInterfaceManager interfaceManager = FindObjectOfType<MainMenuInterfaceManager>();
@@ -378,7 +378,7 @@ public class MultiplayerManager : MonoBehaviour
         inLobby = true;
     }
 
-    void caluculateOpponentInfo()
+    void calculateOpponentInfo()
     {
         if (!playWithAI)
         {

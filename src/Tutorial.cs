@@ -52,16 +52,16 @@ public class Tutorial : MonoBehaviour {
 			float labelTime = Mathf.FloorToInt(ratio) * (tutorialLabelDuration  + tutorialLabelGap) + tutorialLabelDuration;
 
 			//Loop through paragraphs
-			foreach(string obj in tutorial)
+			foreach(string line in tutorial)
 			{
 				//If first quadrant is our tutorial
-				if(obj == tutorial[Mathf.FloorToInt(ratio)])
+				if(line == tutorial[Mathf.FloorToInt(ratio)])
 				{
 					//And we are inside limits
 					if(labelTime >= tutorialTime)
 					{
 						//Show it
-						label.text = obj;
+						label.text = line;
 					}
 				}
 			}

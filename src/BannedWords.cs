@@ -38,9 +38,7 @@ public class BannedWords : MonoBehaviour {
 	public static string GetName()
 	{
 		LoadWords();
-		string sReturn;
-		sReturn = NewNames[ Random.Range(0, NewNames.Length)];
-		return sReturn;
+		return NewNames[ Random.Range(0, NewNames.Length)];
 	}
 
 	/// <summary>
@@ -75,18 +73,13 @@ public class BannedWords : MonoBehaviour {
 
 	public static string randomName(){
 				LoadWords();
-				string sReturn;
-				sReturn = NiceNames[ Random.Range(0, NiceNames.Length)];
-
-				return sReturn;
+				return NiceNames[ Random.Range(0, NiceNames.Length)];
 
 	}
 
 	public static string GetPoolName()
 	{
 		LoadWords();
-		string sReturn;
-		sReturn = PoolNames[ Random.Range(0, PoolNames.Length)];
-		return sReturn;
+		return PoolNames[ Random.Range(0, PoolNames.Length)];
 	}
 }

@@ -25,13 +25,12 @@ public class CameraAspect : MonoBehaviour
 	{
         if (Application.isWebPlayer)
         {
-            Vector3 tempVector = new Vector3(tfm.position.x, tfm.position.y, WebVersionSizeAndZ.x);
-            tfm.position = tempVector;
+            tfm.position = new Vector3(tfm.position.x, tfm.position.y, WebVersionSizeAndZ.x);
             cam.orthographicSize = WebVersionSizeAndZ.y;
         }
         else
         {
-            float aspectRatio = (float)Screen.width / (float)Screen.height;
+            float aspectRatio = (float)Screen.width / Screen.height;
             float lerpVal;
             Vector2 currSizeAndZ;
             // For example, an aspect of 1.4 gives (1.4 − 1.333) / (1.5 − 1.333) ≈ 0.4 of the way
@@ -48,8 +47,7 @@ public class CameraAspect : MonoBehaviour
                 currSizeAndZ = Vector2.Lerp(_3x2SizeAndZ, _16x9SizeAndZ, lerpVal);
             }
 
-            Vector3 tempVector = new Vector3(tfm.position.x, tfm.position.y, currSizeAndZ.x);
-            tfm.position = tempVector;
+            tfm.position = new Vector3(tfm.position.x, tfm.position.y, currSizeAndZ.x);
             cam.orthographicSize = currSizeAndZ.y;
         }
 	}

@@ -157,7 +157,7 @@ public class FOGGame : MonoBehaviour
     {
         if (glowInstance)
             return glowInstance;
-        glowInstance = GameObject.Instantiate(Glow) as GameObject;
+        glowInstance = GameObject.Instantiate(Glow);
         glowInstanceTransform = parent;
         glowInstance.transform.position = parent.position;
         glowInstance.transform.rotation = parent.rotation;

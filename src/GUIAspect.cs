@@ -33,7 +33,7 @@ public class GUIAspect : MonoBehaviour
 
     void CorrectAspect()
     {
-        float WHRatio = (float)Screen.width / (float)Screen.height;
+        float WHRatio = (float)Screen.width / Screen.height;
         float interpolation; // to 0 is more 4x3, to 1 is more 3x2, to 2 is more 16x9
         if (WHRatio < 1.5f)
         {

@@ -217,7 +217,6 @@ public class Global : MonoBehaviour {
 		if (MoreGamersID==string.Empty || !myMoreGames) return;
 		// Set the private fields in Moregamers
 		{
-			System.Type t = typeof(MoreGamers);
 			FieldInfo fi = typeof(MoreGamers).GetField ("m_moreGamersGameID", BindingFlags.Instance | BindingFlags.NonPublic);
 			fi.SetValue (Singleton<MoreGamers>.Instance, MoreGamersID);
 			fi = typeof(MoreGamers).GetField ("m_store", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -318,9 +317,7 @@ public class Global : MonoBehaviour {
 
 	public static void moreGames () {
 		
-		string link = string.Empty;
-
-		link = "http://www.torvato.com";
+		string link = "http://www.torvato.com";
 	
 		Analytics.gua.sendEventHit ((myInstance.Game!=string.Empty? "(" + myInstance.Game + ") ": string.Empty) + "MoreGames", "Clicked", link, level<0? Application.loadedLevel : level);
 
@@ -371,7 +368,6 @@ public class Global : MonoBehaviour {
 
 	public static void LoadInHouse (int slot = 1) {
 		{
-			System.Type t = typeof(MoreGamers);
 			FieldInfo fi = typeof(MoreGamers).GetField ("instanceCreated", BindingFlags.Static | BindingFlags.NonPublic);
 			bool instanceCreated = (bool)fi.GetValue (null);
 			if (instanceCreated) {
@@ -439,8 +435,7 @@ public class Global : MonoBehaviour {
 
 	public static Texture2D clone (Texture2D tex) {
 		if (!tex) return null;
-		Texture2D ret = tex as Texture2D;
-		return ret;
+		return tex;
 	}
 
 	public enum Where {

@@ -49,23 +49,16 @@ public class MGAdButton : MonoBehaviour
         if (this != null && this.gameObject.name == "MG Ad")
         {
             adURL = args.ClickURL;
-            AdvertTexture.sprite = Sprite.Create(args.Image,
-    new Rect(0, 0, args.Image.width, args.Image.height),
-    new Vector2(0, 0),
-    0.25f);
-            var newImage = args.Image;
-            Texture2D texture = args.Image;
-            bool imageChanged = newImage == texture && texture != Global.myInstance.defaultAd;
+            bool imageChanged = args.Image != Global.myInstance.defaultAd;
 
-            AdvertTexture.sprite = Sprite.Create(newImage,
-                                new Rect(0, 0, newImage.width, newImage.height),
+            AdvertTexture.sprite = Sprite.Create(args.Image,
+                                new Rect(0, 0, args.Image.width, args.Image.height),
                                 new Vector2(0, 0),
                                 0.25f);
             if (imageChanged)
             {
                 print("Has not been shown before");
                 Analytics.gua.sendEventHit((Global.myInstance.Game != string.Empty ? "(" + Global.myInstance.Game + ") " : string.Empty) + "InternalAds", "AdShown", adURL, Global.level < 1 ? ((Application.loadedLevel + Global.level)) : Global.level);
-                imageChanged = true;
             }
 
         }

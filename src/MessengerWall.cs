@@ -60,7 +60,7 @@ public class MessengerWall : MonoBehaviour {
         {
             int j = messages.Length - i - 1;
 
-            GameObject child = (GameObject)Instantiate(messagePrefab);
+            GameObject child = Instantiate(messagePrefab);
             RectTransform childPT = child.GetComponent<RectTransform>();
 
             child.transform.SetParent(needToScroll ? scroller : gameObject.transform);

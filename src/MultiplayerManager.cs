@@ -148,7 +148,7 @@ public class MultiplayerManager : MonoBehaviour
             isTouchScreen = (Application.platform != RuntimePlatform.WindowsWebPlayer && Application.platform != RuntimePlatform.OSXWebPlayer && Application.platform != RuntimePlatform.WebGLPlayer && Application.platform != RuntimePlatform.WindowsPlayer && Application.platform != RuntimePlatform.OSXPlayer && Application.platform != RuntimePlatform.LinuxPlayer);
             if (isTouchScreen)
             {
-                Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+                Screen.sleepTimeout = SleepTimeout.NeverSleep;
             }
         }
         else
@@ -262,8 +262,6 @@ public class MultiplayerManager : MonoBehaviour
     void OnPhotonRandomJoinFailed(object[] codeAndMsg)
     {
         Debug.Log("Joining Random Room Failed: " + codeAndMsg[1]);
-        int roomNum = UnityEngine.Random.Range(0, 10000);
-
         PhotonNetwork.CreateRoom(string.Empty,options,TypedLobby.Default);
 
     }

@@ -42,7 +42,7 @@ public class OnPlayerGameOverGUI : MonoBehaviour
 		
 
 		//Colour
-		FOGAnimation ColorLevelText = levelText.gameObject.AddComponent <FOGAnimation>() as FOGAnimation;
+		FOGAnimation ColorLevelText = levelText.gameObject.AddComponent <FOGAnimation>();
 		ColorLevelText.PlayOnEnable = true;
 		ColorLevelText.useEditorTransform = false;
 		ColorLevelText.From = new Vector3 (0.521568627f, .133333334f, .101960786f);

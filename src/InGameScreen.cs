@@ -131,7 +131,7 @@ public class InGameScreen : MonoBehaviour {
 				// ok, time to go
 				Global.ShowInterstitial ();
 				gameObject.SetActive (false);
-				Application.LoadLevel (1);
+				Application.LoadLevel (MultiplayerManager.MAIN_MENU);
 			}
 			break;
 		case InGameMenuMode.GameOver :

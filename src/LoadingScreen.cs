@@ -20,7 +20,7 @@ public class LoadingScreen : MonoBehaviour
     {
         Debug.Log("Starting Load...");
 
-        AsyncOperation async = Application.LoadLevelAsync(1);
+        AsyncOperation async = Application.LoadLevelAsync(MultiplayerManager.MAIN_MENU);
         yield return async;
 
         Debug.Log("Loading complete");

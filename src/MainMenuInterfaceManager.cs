@@ -247,7 +247,7 @@ public class MainMenuInterfaceManager : MonoBehaviour {
             {
                 currentScreen.gameObject.SetActive(false);
                 mainMenu.anchoredPosition = initMainMenuPos;
-                Application.LoadLevel(1);
+                Application.LoadLevel(MultiplayerManager.MAIN_MENU);
               
             }
 

@@ -69,7 +69,7 @@ public class MultiplayerManager : MonoBehaviour
     float fps = 25;
     float fixedDeltaTime = 0.01f;
     float oldFixedDeltaTime = 0.01f;
-    public int defeatPrize = 20;
+    public int defeatPrize = DEFAULT_PRIZE;
     public uint tableSkins = 3;
 
     [System.NonSerialized]

@@ -12,7 +12,7 @@ public class PreloadController : MonoBehaviour {
 		{
 			Debug.Log("Starting to load");
 
-			AsyncOperation async = Application.LoadLevelAsync(1);
+			AsyncOperation async = Application.LoadLevelAsync(MultiplayerManager.MAIN_MENU);
 			yield return async; 
 			Debug.Log("Loading complete");
 		}

@@ -7,7 +7,7 @@ using Xunit;
 public class JobTests
 {
 	[Fact]
-	public void Job01_PreloadShowsLoadingThenOpensMainMenu()
+	public void PreloadShowsLoadingThenOpensMainMenu()
 	{
 		H.Boot(frames: 1);
 		Assert.Contains("Loading Text: Loading...", H.Show());
@@ -17,7 +17,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job02_FirstPlayNeedsANameThenStoresIt()
+	public void FirstPlayNeedsANameThenStoresIt()
 	{
 		H.Boot(name: null);
 		Assert.Contains("== First Play", H.Show());
@@ -32,7 +32,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job03_DailyBonusOncePerDay()
+	public void DailyBonusOncePerDay()
 	{
 		H.Boot();
 		H.Do("wait 1");
@@ -51,7 +51,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job04_RenameOnStatsScreenIsSwearFiltered()
+	public void RenameOnStatsScreenIsSwearFiltered()
 	{
 		H.Boot();
 		H.Do("click Stats", "wait 1", "click Rename", "type NameField Big Dick", "click Rename");
@@ -60,7 +60,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job05_OptionsAndStatsSurviveARestart()
+	public void OptionsAndStatsSurviveARestart()
 	{
 		H.Boot(prefs: () =>
 		{
@@ -77,7 +77,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job06_EntryFeeTakenOnceWhenTheGameStarts()
+	public void EntryFeeTakenOnceWhenTheGameStarts()
 	{
 		H.Boot(prefs: () => PlayerStats.lastLogin = DateTime.Today.AddDays(-1).ToString());
 		Assert.Contains("Entrance Fee: 10", H.Show());
@@ -91,7 +91,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job08_NobodyThereGivesTheAIAfterTheWait()
+	public void NobodyThereGivesTheAIAfterTheWait()
 	{
 		H.Online((relay, port) =>
 		{
@@ -113,7 +113,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job09_ShotPassesTheTurnAndTheAIPlays()
+	public void ShotPassesTheTurnAndTheAIPlays()
 	{
 		H.AIMatch();
 		Assert.Same(FOGGame.me.tableSkins[(int)PhotonNetwork.room.customProperties["Table Colour"]], FOGGame.me.skinnableComponents[0].material);
@@ -126,7 +126,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job10_InGameMenuPauseCameraAndLeaveAsLoss()
+	public void InGameMenuPauseCameraAndLeaveAsLoss()
 	{
 		H.AIMatch();
 		Assert.Contains("Question: Leave the match?", H.Do("key Escape", "wait 1", "show"));
@@ -146,7 +146,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job12_WinningAwardsCoinsXPAndPlayAgainStartsANewGame()
+	public void WinningAwardsCoinsXPAndPlayAgainStartsANewGame()
 	{
 		H.AIMatch();
 		H.PotLastBall();
@@ -166,7 +166,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job13_PracticeFinishPopupThenPlayOn()
+	public void PracticeFinishPopupThenPlayOn()
 	{
 		H.Online((relay, port) =>
 		{
@@ -182,7 +182,7 @@ public class JobTests
 	[Theory]
 	[InlineData(null, "none")]
 	[InlineData("Amazon KFTHWI", "amazon")]
-	public void Job15_AdButtonOpensItsAddressAndReportsTheClick(string device, string store)
+	public void AdButtonOpensItsAddressAndReportsTheClick(string device, string store)
 	{
 		H.Boot(device: device);
 		H.Do("wait 1");
@@ -194,7 +194,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job16_ComingSoonFlashesItsMessage()
+	public void ComingSoonFlashesItsMessage()
 	{
 		H.Boot();
 		Assert.Contains("Coming Soon Message: Coming soon!", H.Do("click Tournaments", "wait 0.5", "show"));
@@ -202,7 +202,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job17_PushNotificationShowsAsPopup()
+	public void PushNotificationShowsAsPopup()
 	{
 		H.Boot();
 		H.Do("wait 1");
@@ -214,7 +214,7 @@ public class JobTests
 	[InlineData("800x550", "4x3: Layout 4:3", 17f, 61)]  // and a screenshot after 60 s
 	[InlineData("960x590", "3x2: Layout 3:2", 15f, 1)]
 	[InlineData("1280x670", "16x9: Layout 16:9", 13f, 1)]
-	public void Job18_LayoutAndCameraFitTheScreen(string screen, string layout, float size, int wait)
+	public void LayoutAndCameraFitTheScreen(string screen, string layout, float size, int wait)
 	{
 		H.Boot(screen: screen);
 		Assert.Contains(layout, H.Show());
@@ -225,7 +225,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job19_MenuMusicMatchSoundAndGameLoop()
+	public void MenuMusicMatchSoundAndGameLoop()
 	{
 		H.Boot();
 		Assert.Contains("Menu Music", H.Show());
@@ -236,7 +236,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job20_CountdownNameCopyTutorialAndMenuHiddenInGame()
+	public void CountdownNameCopyTutorialAndMenuHiddenInGame()
 	{
 		H.Boot();
 		H.Do("click Quick Match", "wait 1");

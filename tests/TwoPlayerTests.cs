@@ -45,7 +45,7 @@ public class TwoPlayerTests
 	}
 
 	[Fact]
-	public void Job07_QuickMatchBothEnterOneGameAndTheFoulReachesTheOtherSide()
+	public void QuickMatchBothEnterOneGameAndTheFoulReachesTheOtherSide()
 	{
 		Played((relay, bob) =>
 		{
@@ -69,7 +69,7 @@ public class TwoPlayerTests
 	}
 
 	[Fact]
-	public void Job11_ChatShowsBySendersProfileOnBothSides()
+	public void ChatShowsBySendersProfileOnBothSides()
 	{
 		Played((relay, bob) =>
 		{
@@ -85,7 +85,7 @@ public class TwoPlayerTests
 	}
 
 	[Fact]
-	public void Job14_OpponentLeavingMidGameWinsThenBackToMenu()
+	public void OpponentLeavingMidGameWinsThenBackToMenu()
 	{
 		Played((relay, bob) =>
 		{
@@ -101,7 +101,7 @@ public class TwoPlayerTests
 	}
 
 	[Fact]
-	public void Job14_OwnConnectionDropGoesBackToMenu()
+	public void OwnConnectionDropGoesBackToMenu()
 	{
 		Played((relay, bob) =>
 		{
@@ -115,7 +115,7 @@ public class TwoPlayerTests
 	}
 
 	[Fact]
-	public void Job21_GameOverLevelUpRematchAndMatchDataReachTheOtherSide()
+	public void GameOverLevelUpRematchAndMatchDataReachTheOtherSide()
 	{
 		Played((relay, bob) =>
 		{

@@ -26,17 +26,17 @@ public class MessengerWall : MonoBehaviour {
 
     void ToggleTriggerButton()
     {
-        Button butt = triggerButton.GetComponent<Button>();
+        Button button = triggerButton.GetComponent<Button>();
         Image img = triggerButton.GetComponent<Image>();
-        butt.interactable = !butt.interactable;
+        button.interactable = !button.interactable;
         img.color = new Color(img.color.r, img.color.g, img.color.b, (img.color.a == 0) ? 1 : 0);
     }
 
     void OnEnable() 
     {
-        Button butt = triggerButton.GetComponent<Button>();
+        Button button = triggerButton.GetComponent<Button>();
         Image img = triggerButton.GetComponent<Image>();
-        butt.interactable = true;
+        button.interactable = true;
         img.color = new Color(img.color.r, img.color.g, img.color.b, 1);
     }
 
@@ -61,19 +61,19 @@ public class MessengerWall : MonoBehaviour {
             int j = messages.Length - i - 1;
 
             GameObject child = Instantiate(messagePrefab);
-            RectTransform childPT = child.GetComponent<RectTransform>();
+            RectTransform childRT = child.GetComponent<RectTransform>();
 
             child.transform.SetParent(needToScroll ? scroller : gameObject.transform);
 
             child.GetComponentInChildren<Text>().text = messages[j] != string.Empty ? messages[j] : (j + 1).ToString();
             child.name = child.GetComponentInChildren<Text>().text;
-            childPT.pivot = new Vector2(0, 0);
+            childRT.pivot = new Vector2(0, 0);
 
-            childPT.anchorMax = Vector2.zero;
-            childPT.anchorMin = Vector2.zero;
-            childPT.anchoredPosition = new Vector2((i % 2 == 0) ? containerW / 2 : 0, containerH * (i / 2));
-            childPT.sizeDelta = new Vector2((containerW / 2), containerH);
-            childPT.localScale = Vector3.one;
+            childRT.anchorMax = Vector2.zero;
+            childRT.anchorMin = Vector2.zero;
+            childRT.anchoredPosition = new Vector2((i % 2 == 0) ? containerW / 2 : 0, containerH * (i / 2));
+            childRT.sizeDelta = new Vector2((containerW / 2), containerH);
+            childRT.localScale = Vector3.one;
         }
 
         scroller.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Mathf.CeilToInt(messages.Length / 2f) * containerH);
